@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ReceiveHandler : MonoBehaviour {
+    //Instance
+    private static ReceiveHandler instance;
+
+    public static ReceiveHandler Instance() {
+        if (instance == null) {
+            instance = new ReceiveHandler();
+        }
+        return instance;
+    }				    	
+}

@@ -1,0 +1,844 @@
+using UnityEngine;
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using System.Runtime.InteropServices;
+using System.Linq;
+using System.Collections.Generic;
+using System.Threading;
+
+public class SocketManager : MonoBehaviour {
+	public enum ISV {
+		NONE = 0,
+		ISV1 = 1,
+		ISV2 = 2,
+		ISV3 = 3,
+		ISV4 = 4,
+		ISV5 = 5
+	};
+	private const int TIME_OUT = 20000;
+
+	public const int LOG_IN_SUCCESS = 100;
+	public const int LOG_IN_FAIL = 101;
+
+	private static SocketManager instance;
+	public static SocketManager Instance {
+		get {
+			return instance;
+		}
+	}
+
+	private Thread runThread;
+	private static TcpClient client;
+	public static int dataType;
+	 public static int firmwareVersion;
+
+	public static bool isApple;
+	public static bool canChangeTab;
+	private static System.Threading.Timer timer;
+	private static System.Threading.Timer pingTimer;
+
+	private List<object> listData;
+	public bool hasAnalytic = false;
+
+	private List<object> listPG;
+
+	private ManualResetEvent connectDone = new ManualResetEvent(false);
+	public string currentPassword = string.Empty;
+
+	private static Thread activeThread;
+
+	public static Action<int> SocketCallback;
+	public static Action<object> GeneralStatusCallback;
+	public static Action<List<object>, int> AnalyticCallback;
+	public static Action<List<object>, int> PGCallback;
+	public static Action<bool, int> ErrorCallback;
+	public static Action<Struct._ISV5_day_peak> DayPeakCallback;
+
+	public Action<bool, int> CommandCallback;
+
+	private void Awake() {
+		if (instance != null && instance != this) {
+			Destroy(instance.gameObject);
+		}
+
+		instance = this;
+		DontDestroyOnLoad(gameObject);
+	}
+
+	private void OnDestroy() {
+		Release();
+	}
+
+	#region Public Function
+
+	/// <summary>
+	/// Log In a specified account
+	/// </summary>
+	public void StartLogIn(string username, string password, string address, string port) {
+		dataType = 0;
+
+		try {
+			if (ConnectSocket(address, port)) {
+				LogIn(username, password);
+
+				this.currentPassword = password;
+			}
+			else {
+				// Callback by connect fail
+				if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); }
+
+				Release();
+			}
+		}
+		catch (Exception exc) {
+			Debug.Log(exc.Message);
+		}
+	}
+
+	#endregion	// Public Function
+
+	#region Private Function
+
+	private bool ConnectSocket(string address, string port) {
+		bool result = false;
+
+		IPAddress ipAddress;
+		if (address.Split('.').Length >= 4)
+		{
+			ipAddress = IPAddress.Parse(address);
+		}
+		else
+		{
+			IPHostEntry ipHostEntry = Dns.GetHostEntry(address);
+			ipAddress = ipHostEntry.AddressList[0];
+		}
+		IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, int.Parse(port));
+
+		client = new TcpClient();
+		client.ReceiveBufferSize = 500000;
+		client.BeginConnect(ipAddress, int.Parse(port), new AsyncCallback(ConnectCallback), client);
+
+		result = connectDone.WaitOne(TIME_OUT, true);
+
+		return result;
+	}
+
+	/// <summary>
+	/// Send bytes to socket
+	/// </summary>
+	private bool SendCommand(byte[] bytes) {
+		if
+		(
+			client != null
+		)
+		{
+			try
+			{
+				if(client.Available > 0) {
+					byte[] buffer = new byte[client.Available];
+					client.GetStream().Read(buffer, 0, buffer.Length);
+				}
+			} catch(Exception exc) {
+				Debug.Log(exc.ToString());
+
+				if(ErrorCallback != null) { ErrorCallback(true, 0); }
+			}
+
+            try {
+			    client.GetStream().Write(bytes, 0, bytes.Length);
+				if(bytes[0] != 3 && bytes[0] != 12)
+					Debug.Log("Send " + Utils.GetArrayString(bytes));
+				if(bytes[0] != 5)
+					Ping();
+
+				return true;
+            }
+			catch(Exception exc) {
+				Debug.Log(exc.Message);
+				if(ErrorCallback != null) { ErrorCallback(true, 0); }
+
+				return false;
+			}
+		}	
+		else {
+			if(ErrorCallback != null) { ErrorCallback(true, 0); }
+			return false;
+		}
+	}
+	 
+	/// <summary>
+	/// Receive response from network
+	/// </summary>
+	private bool ReceiveResponse() {
+		if
+		(
+			client != null
+		)
+		{
+			int packetSize = Marshal.SizeOf(typeof(Struct._message_return_header));
+			byte[] packet = new byte[packetSize];
+
+			if(client.GetStream().Read(packet, 0, packet.Length) > 0) {
+				OnReceiveResponse(packet);
+				return true;
+			}
+			else {
+				if(ErrorCallback != null) { ErrorCallback(true, 0); }
+
+				return false;
+			}
+		}
+		else {
+			if(ErrorCallback != null) { ErrorCallback(true, 0); }
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// Release the socket client.
+	/// </summary>
+	public void Release() {
+		Debug.Log("Release");
+
+		this.currentPassword = string.Empty;
+
+		StopGetGeneralStatus();
+		StopPing();
+
+		if(connectDone != null) {
+			connectDone.Close();
+			connectDone = null;
+		}
+		connectDone = new ManualResetEvent(false);
+
+		if(runThread != null) {
+			runThread.Interrupt();
+			runThread = null;
+		}
+
+		if(client != null) {
+			client.Close();
+			client = null;
+		}
+
+		dataType = 0;
+	}
+
+	/// <summary>
+	/// Log in
+	/// </summary>
+	private void LogIn(string username, string password) {
+		Struct._message_request_header eventPacket = new Struct._message_request_header();
+		eventPacket.msg_id = 3;
+		eventPacket.str1 = username;
+		eventPacket.str2 = password;
+
+		if(SendCommand(Utils.GetBytesFromStruct(eventPacket))) {
+			if(ReceiveResponse()) {
+			}
+			else { if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); } }
+		}
+		else {
+			if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); }
+		}
+	}
+
+	/// <summary>
+	/// Raises the receive respsponse event.
+	/// </summary>
+	/// <param name="packet">Packet.</param>
+	private void OnReceiveResponse(byte[] packet) {
+		GCHandle handle = GCHandle.Alloc(packet, GCHandleType.Pinned);
+		Struct._message_return_header read = (Struct._message_return_header) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+			typeof(Struct._message_return_header));
+
+		Debug.Log(read.msg_status + " " + read.error_code);
+
+		if(read.msg_status == 17) {
+			byte[] receiveBytes = new byte[0];
+
+			switch(read.msg_id) {
+			case 3: {
+					dataType = (int) read.error_code;
+					 Debug.Log(dataType);
+
+					firmwareVersion = read.msg_num;
+
+					if(SocketCallback != null) { SocketCallback(LOG_IN_SUCCESS); }
+
+				} break;
+
+			case 2: {
+					int size = 0;
+					switch(dataType) {
+					case 1:
+						size = Marshal.SizeOf(typeof(Struct._ISV1_data));
+						break;
+					case 2:
+					case 3:
+						size = Marshal.SizeOf(typeof(Struct._ISV2_data));
+						break;
+					case 4:
+						size = Marshal.SizeOf(typeof(Struct._ISV4_data));
+						break;
+					case 5:
+						size = Marshal.SizeOf(typeof(Struct._ISV5_data));
+						break;
+					}
+
+					receiveBytes = new byte[size];
+					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					OnParseGeneraStatus(receiveBytes, true);
+
+					while(client.Available > 0) {
+						client.GetStream().Read(new byte[client.Available], 0, client.Available);
+					}
+
+					if(dataType == 5) {
+						GetDayPeak();
+					}
+
+					canChangeTab = true;
+
+				} break;
+
+			case 4: {
+					switch(dataType) {
+					case 1:
+						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV1_current_status))];
+						break;
+					case 2:
+					case 3:
+						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV2_current_status))];
+						break;
+					case 4:
+						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV4_current_status))];
+						break;
+					case 5:
+						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV5_current_status))];
+						break;
+					}
+
+					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					OnParseGeneraStatus(receiveBytes, false);
+
+					while(client.Available > 0) {
+						client.GetStream().Read(new byte[client.Available], 0, client.Available);
+					}
+
+				} break;
+
+			case 6:
+			case 7:
+			case 8: {
+
+					int msgNum = read.msg_num;
+					listData = new List<object>();
+
+					int structSize = 0;
+
+					switch(dataType) {
+					case 1:
+						structSize = Marshal.SizeOf(typeof(Struct._ISV1_avg_current_status));
+						break;
+					case 2:
+					case 3:
+						structSize = Marshal.SizeOf(typeof(Struct._ISV2_avg_current_status));
+						break;
+					case 4:
+						structSize = Marshal.SizeOf(typeof(Struct._ISV4_avg_current_status));
+						break;
+					case 5:
+						structSize = Marshal.SizeOf(typeof(Struct._ISV5_avg_current_status));
+						break;
+					}
+
+					List<byte> listReceiveBytes = new List<byte>();
+
+					if(structSize <= 0 || msgNum < 0) {
+						msgNum = 0;
+					}
+
+					long remainSize = (long) structSize * msgNum;
+					int chunkSize = structSize > 0 ? Math.Max(8000 / structSize, 1) * structSize : 0;
+					int receiveByte = 0;
+
+					while(remainSize > 0) {
+						int curChunkSize = 0;
+						if(remainSize >= chunkSize) {
+							curChunkSize = chunkSize;
+						}
+						else {
+							curChunkSize = (int) remainSize;
+						}
+
+						byte[] curChunkBuffer = new byte[curChunkSize];
+						remainSize -= curChunkSize;
+						int curChunkOffset = 0;
+
+						while(curChunkSize > 0) {
+							receiveByte = client.GetStream().Read(curChunkBuffer, curChunkOffset, curChunkSize);
+							if(receiveByte <= 0) {
+								break;
+							}
+							curChunkOffset += receiveByte;
+							curChunkSize -= receiveByte;
+						}
+
+						if(curChunkSize > 0) {
+							listReceiveBytes.AddRange(curChunkBuffer.Take(curChunkOffset));
+							break;
+						}
+
+						listReceiveBytes.AddRange(curChunkBuffer);
+					}
+
+					receiveBytes = listReceiveBytes.ToArray();
+
+					if(structSize > 0) {
+						msgNum = Math.Min(msgNum, receiveBytes.Length / structSize);
+					}
+
+					for(int i = 0; i < msgNum; i++) {
+						byte[] temp = new byte[structSize];
+						for(int j = 0; j < structSize; j++) {
+							temp[j] = receiveBytes[i * structSize + j];
+						}
+
+						OnParseAnalyticData(temp);
+					}
+
+					while(client.Available > 0) {
+						client.GetStream().Read(new byte[client.Available], 0, client.Available);
+					}
+
+					AnalyticCallback(
+						listData, 
+						(int) read.msg_id
+					);
+
+					hasAnalytic = true;
+
+				} break;
+
+			case 9:
+			case 10: {
+					int msgNum = read.msg_num;
+					listPG = new List<object>();
+
+					for(int i = 0; i < msgNum; i++) {
+						switch(dataType) {
+						case 1: {
+								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV1_pg_data))];
+							} break;
+						case 2:
+						case 3: {
+								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV2_pg_data))];
+							} break;
+						case 4: {
+
+							} break;
+						case 5: {
+								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV2_pg_data))];
+							} break;
+						}
+
+						client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+						OnParsetPG(receiveBytes);
+					}
+
+					PGCallback(
+						listPG, 
+						(int) read.msg_id
+					);
+
+				} break;
+
+			case 11: 
+			case 12: {
+
+					if(CommandCallback != null) { CommandCallback(true, (int) read.error_code); }
+
+				} break;
+
+			case 13: {
+
+					receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV5_day_peak))];
+					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					System.Runtime.InteropServices.GCHandle dayPeakhandle = System.Runtime.InteropServices.GCHandle.Alloc(receiveBytes, 
+						System.Runtime.InteropServices.GCHandleType.Pinned);
+					Struct._ISV5_day_peak dayPeak = (Struct._ISV5_day_peak) System.Runtime.InteropServices.Marshal.PtrToStructure(dayPeakhandle.AddrOfPinnedObject(), 
+						typeof(Struct._ISV5_day_peak));
+					dayPeakhandle.Free();
+
+					if(DayPeakCallback != null) { DayPeakCallback(dayPeak); }
+
+				} break;
+			};
+		}
+		else {
+			switch(read.msg_id) {
+			case 3: {
+					 
+					if(SocketCallback != null) { SocketCallback((int) read.error_code); }
+					Release();
+
+				} break;
+
+			case 2: {
+
+					if(ErrorCallback != null) { ErrorCallback(true, (int) read.error_code); }
+
+				} break;
+
+			case 4: {
+
+				} break;
+
+			case 11:
+			case 12: {
+
+					if(CommandCallback != null) { CommandCallback(false, (int) read.error_code); }
+
+				} break;
+			};
+		}
+
+		handle.Free();
+	}
+
+	private void OnParseGeneraStatus(byte[] packet, bool isGeneral) {
+		Debug.Log("Response " + Utils.GetArrayString(packet));
+
+		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
+			System.Runtime.InteropServices.GCHandleType.Pinned);
+
+		switch(dataType) {
+		case 1: {
+				Struct._ISV1_data data = (Struct._ISV1_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV1_data));
+
+				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
+
+			} break;
+		case 2:
+		case 3: {
+				Struct._ISV2_data data = (Struct._ISV2_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV2_data));
+
+				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
+
+			} break;
+		case 4: {
+
+				Struct._ISV4_data data = (Struct._ISV4_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV4_data));
+
+				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
+
+			} break;
+		case 5: {
+
+				Struct._ISV5_data data = (Struct._ISV5_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV5_data));
+
+				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
+
+			} break;
+		}
+
+		handle.Free();
+	}
+
+	private void OnParseAnalyticData(byte[] packet) {
+		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
+			System.Runtime.InteropServices.GCHandleType.Pinned);
+
+		switch(dataType) {
+		case 1: {
+				Struct._ISV1_avg_current_status data = (Struct._ISV1_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV1_avg_current_status));
+
+				listData.Add(data);
+
+			} break;
+		case 2:
+		case 3: {
+				Struct._ISV2_avg_current_status data = (Struct._ISV2_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV2_avg_current_status));
+
+				listData.Add(data);
+
+			} break;
+		case 4: {
+
+				Struct._ISV4_avg_current_status data = (Struct._ISV4_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV4_avg_current_status));
+
+				listData.Add(data);
+
+			} break;
+		case 5: {
+
+				Struct._ISV5_avg_current_status data = (Struct._ISV5_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV5_avg_current_status));
+
+				listData.Add(data);
+
+			} break;
+		}
+
+		handle.Free();
+	}
+
+	private void OnParsetPG(byte[] packet) {
+		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
+			System.Runtime.InteropServices.GCHandleType.Pinned);
+
+		switch(dataType) {
+		case 1: {
+				Struct._ISV1_pg_data data = (Struct._ISV1_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV1_pg_data));
+
+				listPG.Add(data);
+
+			} break;
+		case 2:
+		case 3: {
+				Struct._ISV2_pg_data data = (Struct._ISV2_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV2_pg_data));
+
+				listPG.Add(data);
+
+			} break;
+		case 4: {
+
+			} break;
+		case 5: {
+
+				Struct._ISV5_pg_data data = (Struct._ISV5_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+					typeof(Struct._ISV5_pg_data));
+
+				listPG.Add(data);
+
+			} break;
+		}
+
+		handle.Free();
+	}
+
+	#endregion	// Private Function
+
+	#region Connect Socket
+	private void ConnectCallback(IAsyncResult ar) {
+		try {
+			TcpClient client = (TcpClient) ar.AsyncState;
+			client.EndConnect(ar);
+			Debug.Log("Socket connected");
+
+			connectDone.Set();
+		}
+		catch(Exception exc) {
+			Debug.Log(exc.ToString());
+			Release();
+
+			if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); }
+		}
+	}
+
+	#endregion
+
+	#region Ping Socket
+
+	private void Ping() {
+		StopPing();
+
+		pingTimer = new System.Threading.Timer((obj) => {
+			Loom.RunAsync(() => {
+				Struct._message_request_header requestPacket = new Struct._message_request_header();
+				requestPacket.msg_id = 5;
+				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+					ReceiveResponse();
+				}
+			});
+		}, null, 110000, 110000);
+	}
+
+	private void StopPing() {
+		if (pingTimer != null) {
+			try {
+				pingTimer.Change(-1, -1);
+				pingTimer.Dispose();
+				pingTimer = null;
+			} catch (Exception) {
+				pingTimer = null;
+			}
+		}
+	}
+
+	#endregion	// Ping Socket
+
+	#region Get General Status
+
+	/// <summary>
+	/// Starts the get general status request.
+	/// </summary>
+	public void StartGetGeneralStatus() {
+		canChangeTab = false;
+
+		StopGetGeneralStatus();
+
+		timer = new System.Threading.Timer((obj) => {
+			KillActiveThread();
+
+			activeThread = new Thread(() => {
+				Struct._message_request_header requestPacket = new Struct._message_request_header();
+				requestPacket.msg_id = 2;
+				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+					 Debug.Log("Send");
+
+					ReceiveResponse();
+				}
+				else {
+					 Debug.Log("Fail");
+					canChangeTab = true;
+				} 
+			});
+
+			activeThread.Start();
+
+		}, null, 0, 10000);
+	}
+
+	/// <summary>
+	/// Stops the get general status request.
+	/// </summary>
+	public void StopGetGeneralStatus() {
+		if (timer != null) {
+			try {
+				timer.Change(-1, -1);
+				timer.Dispose();
+				timer = null;
+				 Debug.Log ("Dispose");
+			} catch (Exception) {
+				timer = null;
+			}
+
+		} else {
+			Debug.Log ("Timer null");
+		}
+
+		KillActiveThread();
+	}
+
+	#endregion	// Get General Status
+
+	#region Analytic
+
+	public void StartGetAnalytic(DateTime requestDateTime, int msgID) {
+		hasAnalytic = false;
+		StopGetGeneralStatus();
+
+		activeThread = new Thread(() => {
+			while(!canChangeTab) {
+				System.Threading.Thread.Sleep(10);
+			}
+
+			Struct._message_request_header requestPacket = new Struct._message_request_header();
+			requestPacket.msg_id = (byte) msgID;
+			requestPacket.str1 = requestDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+
+			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+				ReceiveResponse();
+			}
+		});
+
+		activeThread.Start();
+	}
+
+	#endregion	// Analytic
+
+	#region PG
+
+	public void StartGetPG(DateTime requestDateTime, int msgID) {
+		KillActiveThread();
+
+		activeThread = new Thread(() => {
+			Struct._message_request_header requestPacket = new Struct._message_request_header();
+			requestPacket.msg_id = (byte) msgID;
+			requestPacket.str1 = requestDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+				ReceiveResponse();
+			}
+		});
+
+		activeThread.Start();
+	}
+
+	#endregion	// PG
+
+	#region Utilities
+
+	private void KillActiveThread() {
+		try {
+			activeThread.Interrupt();
+			activeThread = null;
+		}
+		catch(Exception exc) {
+			Debug.Log(exc.Message);
+		}
+	}
+
+	#endregion	// Utilities
+
+
+	#region Setting
+
+	public void SendSettingCommand(string command) {
+		KillActiveThread();
+
+		activeThread = new Thread(() => {
+			Struct._message_request_header requestPacket = new Struct._message_request_header();
+			requestPacket.msg_id = 11;
+			requestPacket.str1 = command;
+			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+				ReceiveResponse();
+			}
+		});
+
+		activeThread.Start();
+	}
+
+	public void SendChangePassword(string newPassword) {
+		KillActiveThread();
+		
+		activeThread = new Thread(() => {
+			Struct._message_request_header requestPacket = new Struct._message_request_header();
+			requestPacket.msg_id = 12;
+			requestPacket.str1 = newPassword;
+			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+				ReceiveResponse();
+			}
+		});
+
+		activeThread.Start();
+	}
+
+	private void GetDayPeak() {
+		KillActiveThread();
+		
+		activeThread = new Thread(() => {
+			Struct._message_request_header requestPacket = new Struct._message_request_header();
+			requestPacket.msg_id = 13;
+			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
+				ReceiveResponse();
+			}
+		});
+
+		activeThread.Start();
+	}
+
+	#endregion	// Setting
+}
