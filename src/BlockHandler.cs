@@ -211,11 +211,9 @@ public class BlockHandler : MonoBehaviour
                         values[1].SetRow("Serial Number", system_information.serial);
                         values[2].SetRow("Phiên bản firmware",
                             system_information.main_cpu_version + "/" + system_information.slave1_cpu_version + "/" + system_information.slave2_cpu_version);
-                        // The integer division happens before the float cast, so the tenths digit
-                        // is lost: 2214 becomes 221 V, not 221.4 V.
                         values[3].SetRow("Đầu vào danh định",
-                            (float)(system_information.ac_input_rating_voltage / 10) + " V / "
-                            + (float)(system_information.ac_input_rating_current / 10) + " A");
+                            (float)(system_information.ac_input_rating_voltage / 10f) + " V / "
+                            + (float)(system_information.ac_input_rating_current / 10f) + " A");
                         values[4].SetRow("Điện áp acquy danh định", (float)system_information.battery_rating_voltage / 10f + " V");
                         values[5].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i=6; i< values.Length; i++)
@@ -612,8 +610,8 @@ public class BlockHandler : MonoBehaviour
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Phiên bản CPU phụ", system_information.secondary_cpu_version);
                         values[4].SetRow("Đầu ra danh định",
-                            (float)(system_information.ac_output_rating_voltage / 10) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10) + " A");
+                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
+                            + (float)(system_information.ac_output_rating_current / 10f) + " A");
                         values[5].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
                         values[6].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i = 7; i < values.Length; i++)
@@ -1018,12 +1016,12 @@ public class BlockHandler : MonoBehaviour
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Kiểu mẫu mã", system_information.model_type);
                         values[4].SetRow("Đầu vào danh định",
-                            (float)(system_information.ac_input_rating_voltage / 10) + " V / "
-                            + (float)(system_information.ac_input_rating_current / 10) + " A");
+                            (float)(system_information.ac_input_rating_voltage / 10f) + " V / "
+                            + (float)(system_information.ac_input_rating_current / 10f) + " A");
                         values[5].SetRow("Đầu ra danh định", 
-                            (float)(system_information.ac_output_rating_voltage / 10) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10) + " A / "
-                            + (float)(system_information.ac_output_rating_freq / 10) + " Hz");
+                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
+                            + (float)(system_information.ac_output_rating_current / 10f) + " A / "
+                            + (float)(system_information.ac_output_rating_freq / 10f) + " Hz");
                         values[6].SetRow("Tải tiêu thụ", system_information.output_apparent_power + " VA / " + system_information.output_active_power + " kW");
                         values[7].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
 
@@ -1059,9 +1057,7 @@ public class BlockHandler : MonoBehaviour
                     {
                         var fault_warning_status = status.fault_warning_status;
 
-                        // This split result is never used. The warning rows come from the table
-                        // alone.
-                        string[] txt = fault_warning_status.warning_status.Split(new char[1]);
+                        string txt = fault_warning_status.warning_status;
 
                         foreach (Transform child in transform)
                         {
@@ -1069,8 +1065,6 @@ public class BlockHandler : MonoBehaviour
                         }
 
                         int count = 0;
-                        // If the string contains any '1', every non-reserved entry in ISV4_WARNING
-                        // is listed, whichever position the '1' was in.
                         if (!fault_warning_status.warning_status.Contains("1"))
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
@@ -1083,7 +1077,7 @@ public class BlockHandler : MonoBehaviour
 
                             for (int i = 0; i < ISV4_WARNING.Length; i++)
                             {
-                                if (ISV4_WARNING[i].Contains("Reserved"))
+                                if (ISV4_WARNING[i].Contains("Reserved") || !txt[i].Equals('1'))
                                 {
                                     continue;
                                 }
@@ -1313,8 +1307,8 @@ public class BlockHandler : MonoBehaviour
                         values[1].SetRow("Serial Number", system_information.serial);
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Đầu ra danh định",
-                            (float)(system_information.ac_output_rating_voltage / 10) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10) + " A");
+                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
+                            + (float)(system_information.ac_output_rating_current / 10f) + " A");
                         values[4].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
                         values[5].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i = 6; i < values.Length; i++)

@@ -36,7 +36,7 @@ public class PrivateSetting : MonoBehaviour
         if (!canControl)
             return;
 		TimeOut ();
-        currentCommand = SettingCommand.SET_ENABLE_DISABLE_MACHINE_SUPPLY_POWER_TO_THE_LOADS.name;
+        currentCommand = SettingCommand.SET_ENABLE_DISABLE_MACHINE_SUPPLY_POWER_TO_THE_LOADS.commandName;
 		SocketManager.Instance.SendSettingCommand(SettingCommand.SET_ENABLE_DISABLE_MACHINE_SUPPLY_POWER_TO_THE_LOADS.value + command);
     }
 
@@ -50,7 +50,7 @@ public class PrivateSetting : MonoBehaviour
         if (!canControl)
             return;
 		TimeOut ();
-        currentCommand = SettingCommand.SET_SOLAR_ENERGY_DISTRIBUTION_OF_PRIORITY.name;
+        currentCommand = SettingCommand.SET_SOLAR_ENERGY_DISTRIBUTION_OF_PRIORITY.commandName;
 		SocketManager.Instance.SendSettingCommand(SettingCommand.SET_SOLAR_ENERGY_DISTRIBUTION_OF_PRIORITY.value + command);    
     }
 
@@ -61,7 +61,7 @@ public class PrivateSetting : MonoBehaviour
 		TimeOut ();
         string command = button.gameObject.transform.parent.gameObject.name + button.name;
         Debug.Log(command);
-        currentCommand = SettingCommand.SET_ENEGRY_DISTRIBUTION.name;
+        currentCommand = SettingCommand.SET_ENEGRY_DISTRIBUTION.commandName;
 		SocketManager.Instance.SendSettingCommand(SettingCommand.SET_ENEGRY_DISTRIBUTION.value + command);
     }
 
@@ -71,7 +71,7 @@ public class PrivateSetting : MonoBehaviour
             return;
 		TimeOut ();
         string command = "" + index;
-        currentCommand = SettingCommand.SET_BATTERY_TYPE.name;
+        currentCommand = SettingCommand.SET_BATTERY_TYPE.commandName;
         SocketManager.Instance.SendSettingCommand(SettingCommand.SET_BATTERY_TYPE.value + command);
     }
     

@@ -99,6 +99,9 @@ public class StatusHandler : MonoBehaviour
             titles[9].SetActive(true);
             childHolders[9].SetActive(true);
 
+            titles[10].SetActive(true);
+            childHolders[10].SetActive(true);
+
             titles[11].SetActive(true);
             childHolders[11].SetActive(true);
 

@@ -13,6 +13,8 @@ public class Test : MonoBehaviour
     private static int req_size;
     private static int return_size;
     private static int isv1_avg_cs_size;
+    public string host = "inverter-gateway.example";
+    public int port = 5001;
 
     void Start() {
         Invoke("StartGetData", 2f);
@@ -43,7 +45,7 @@ public class Test : MonoBehaviour
 
         try {
             TcpClient clientSocket = new TcpClient();
-            clientSocket.Connect("inverter-gateway.example", 5001);
+            clientSocket.Connect(host, port);
             Stream networkStream = clientSocket.GetStream();
             Console.WriteLine("Connected to inverter gateway Server.");
 
