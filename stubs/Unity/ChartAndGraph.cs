@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace ChartAndGraph
 {
-    public enum AxisFormat { Number, Time, Date, DateTime }
+    public enum AxisFormat { Time, Date, DateTime }
 
     public class ChartDivisionInfo
     {

@@ -74,8 +74,14 @@ public static class LeanTween
     {
         foreach (LTDescr tween in tweens.ToList())
         {
-            if (tween.target == null) tweens.Remove(tween);
-            if (tween.loop || tween.end > Time.time || !tweens.Remove(tween)) continue;
+            // A tween whose object is gone, or that an earlier completion cancelled, ends unseen.
+            if (tween.target == null || !tweens.Contains(tween))
+            {
+                tweens.Remove(tween);
+                continue;
+            }
+            if (tween.loop || tween.end > Time.time) continue;
+            tweens.Remove(tween);
             if (tween.scaleTo.HasValue) tween.target.transform.localScale = tween.scaleTo.Value;
             if (tween.onComplete == null) continue;
             try { tween.onComplete(); }
@@ -118,7 +124,7 @@ namespace HedgehogTeam.EasyTouch
 
     public class EasyTouch : MonoBehaviour
     {
-        public enum SwipeDirection { None, Left, Right, Up, Down }
+        public enum SwipeDirection { None, Left, Right }
 
         public delegate void SwipeEndHandler(Gesture gesture);
 
