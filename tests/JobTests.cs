@@ -39,6 +39,14 @@ public class JobTests
             ("generated", new[] { new Dictionary<string, object> { { "date_time", Now.ToString("yyyy-MM-01 00:00:00") }, { "power", 1234 } } }));
     }
 
+    // Logs in and opens the analytics tab, once its first answers are in.
+    static void ToAnalytics(App app)
+    {
+        app.LogIn();
+        app.Do("tap Tabs/2");
+        Assert.True(App.Until(() => !app.Screen.Contains("loading")));
+    }
+
     static void Restart()
     {
         Player.Reset();
@@ -158,9 +166,7 @@ public class JobTests
     {
         using (var app = new App(Analytics()))
         {
-            app.LogIn();
-            app.Do("tap Tabs/2");
-            Assert.True(App.Until(() => !app.Screen.Contains("loading")));
+            ToAnalytics(app);
             GraphData voltage = Commands.Find("VoltageGraph").GetComponent<GraphChart>().DataSource;
             app.Do("tap AnalyticType/7");
             Assert.True(App.Until(() => voltage.Categories[0].Value.Count == 2));
@@ -178,9 +184,7 @@ public class JobTests
     {
         using (var app = new App(Analytics()))
         {
-            app.LogIn();
-            app.Do("tap Tabs/2");
-            Assert.True(App.Until(() => !app.Screen.Contains("loading")));
+            ToAnalytics(app);
             app.Do("tap VoltageGraph/ChooseDate", "wait 0.5");
             Assert.Contains("calendar/month: " + Now.ToString("MMM"), app.Screen);
             app.Do("tap Dates/" + ((int)First.DayOfWeek + Other.Day - 1));
