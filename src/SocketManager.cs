@@ -19,11 +19,11 @@ public class SocketManager : MonoBehaviour {
 	};
 	private const int TIME_OUT = 20000;
 
-	public const int SOLAR_TYPE_5000WS_ISV1 = 1;
-	public const int SOLAR_TYPE_12000TL_ISV2 = 2;
-	public const int SOLAR_TYPE_12000TL_ISV3 = 3;
-	public const int SOLAR_TYPE_3500WS1K_ISV4 = 4;
-	public const int SOLAR_TYPE_8000WS1K_ISV5 = 5;
+	public const int SOLAR_TYPE_5000WS_ISV1 = (int) ISV.ISV1;
+	public const int SOLAR_TYPE_12000TL_ISV2 = (int) ISV.ISV2;
+	public const int SOLAR_TYPE_12000TL_ISV3 = (int) ISV.ISV3;
+	public const int SOLAR_TYPE_3500WS1K_ISV4 = (int) ISV.ISV4;
+	public const int SOLAR_TYPE_8000WS1K_ISV5 = (int) ISV.ISV5;
 
 	public const int LOG_IN_SUCCESS = 100;
 	public const int LOG_IN_FAIL = 101;
