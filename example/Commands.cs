@@ -124,6 +124,8 @@ public static class Commands
             return;
         }
         if (input != null) text.AppendLine(path + " [" + input.text + "]");
+        Image image = t.GetComponent<Image>();
+        if (image != null && !image.color.Equals(Color.white)) text.AppendLine(path + " " + image.color);
         if (label != null) text.AppendLine(path + ": " + label.text);
         if (graph != null)
         {

@@ -307,7 +307,7 @@ public class JobTests
             Assert.True(App.Until(() => Player.loadedScene == 2));
             Assert.Contains("SettingRows/0/button/Text: SET ENABLE DISABLE MACHINE SUPPLY POWER TO THE LOADS", app.Screen);
             Assert.Contains("SettingRows/19/button/Text: SET MACHINE MODEL", app.Screen);
-            Assert.Equal(new Color(0, 1, 1), Commands.Find("SettingRows/19/button").GetComponent<Image>().color);
+            Assert.Contains("SettingRows/19/button RGBA(0.000, 1.000, 1.000, 1.000)", app.Screen);
             Assert.Equal(SettingCommand.settingCommands.Count, Commands.Find("SettingRows").transform.childCount);
         }
     }
