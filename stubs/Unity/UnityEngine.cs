@@ -352,9 +352,9 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>();
             GameObject copy = CloneTree(original, map);
-            foreach (Component c in map.Values.OfType<Component>())
+            foreach (MonoBehaviour c in map.Values.OfType<MonoBehaviour>())
             {
-                for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
