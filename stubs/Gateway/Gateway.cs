@@ -14,6 +14,10 @@ using System.Threading;
 public class GatewayServer
 {
     const string Format = "yyyy-MM-dd HH:mm:ss";
+    // Each model's records (1 to 5), as SocketManager reads them.
+    static readonly Type[] Data = { null, typeof(Struct._ISV1_data), typeof(Struct._ISV2_data), typeof(Struct._ISV2_data), typeof(Struct._ISV4_data), typeof(Struct._ISV5_data) };
+    static readonly Type[] Avg = { null, typeof(Struct._ISV1_avg_current_status), typeof(Struct._ISV2_avg_current_status), typeof(Struct._ISV2_avg_current_status), typeof(Struct._ISV4_avg_current_status), typeof(Struct._ISV5_avg_current_status) };
+    static readonly Type[] Generated = { null, typeof(Struct._ISV1_pg_data), typeof(Struct._ISV2_pg_data), typeof(Struct._ISV2_pg_data), typeof(Struct._ISV1_pg_data), typeof(Struct._ISV5_pg_data) };
     readonly object gate = new object();
     readonly List<TcpClient> clients = new List<TcpClient>();
     readonly TextWriter output;
@@ -82,9 +86,7 @@ public class GatewayServer
                     if (n == 0) return;
                     got += n;
                 }
-                GCHandle h = GCHandle.Alloc(buf, GCHandleType.Pinned);
-                Struct._message_request_header req = Marshal.PtrToStructure<Struct._message_request_header>(h.AddrOfPinnedObject());
-                h.Free();
+                var req = (Struct._message_request_header)FromBytes(buf, typeof(Struct._message_request_header));
                 lock (gate) { output.WriteLine(req.msg_id + " " + req.str1); output.Flush(); }
                 byte[] reply = Answer(req, ref loggedIn);
                 stream.Write(reply, 0, reply.Length);
@@ -115,15 +117,12 @@ public class GatewayServer
         else if (req.msg_id == 2)
         {
             JsonElement status;
-            Type t = model == 1 ? typeof(Struct._ISV1_data) : model <= 3 ? typeof(Struct._ISV2_data) : model == 4 ? typeof(Struct._ISV4_data) : typeof(Struct._ISV5_data);
-            if (root.TryGetProperty("status", out status)) records.Add(Fill(t, status));
+            if (root.TryGetProperty("status", out status)) records.Add(Fill(Data[model], status));
             else { head.msg_status = 0; head.error_code = 10; }
         }
         else if (req.msg_id >= 6 && req.msg_id <= 10)
         {
-            Type t = req.msg_id <= 8
-                ? (model == 1 ? typeof(Struct._ISV1_avg_current_status) : model <= 3 ? typeof(Struct._ISV2_avg_current_status) : model == 4 ? typeof(Struct._ISV4_avg_current_status) : typeof(Struct._ISV5_avg_current_status))
-                : (model == 5 ? typeof(Struct._ISV5_pg_data) : model == 2 || model == 3 ? typeof(Struct._ISV2_pg_data) : typeof(Struct._ISV1_pg_data));
+            Type t = req.msg_id <= 8 ? Avg[model] : Generated[model];
             JsonElement list;
             if (root.TryGetProperty(req.msg_id <= 8 ? "history" : "generated", out list))
                 foreach (JsonElement e in list.EnumerateArray())
@@ -183,9 +182,13 @@ public class GatewayServer
         // runtime on arm64 (SIGBUS), so numbers are patched into the marshalled bytes instead.
         byte[] raw = Utils.GetBytesFromStruct(box);
         Array.Copy(BitConverter.GetBytes(Convert.ToInt64(v)), 0, raw, (int)Marshal.OffsetOf(t, f.Name), Marshal.SizeOf(f.FieldType));
-        GCHandle h = GCHandle.Alloc(raw, GCHandleType.Pinned);
-        object copy = Marshal.PtrToStructure(h.AddrOfPinnedObject(), t);
-        h.Free();
-        return copy;
+        return FromBytes(raw, t);
+    }
+
+    static object FromBytes(byte[] bytes, Type t)
+    {
+        GCHandle h = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+        try { return Marshal.PtrToStructure(h.AddrOfPinnedObject(), t); }
+        finally { h.Free(); }
     }
 }
