@@ -201,6 +201,7 @@ public class SunEnergyHandler : MonoBehaviour {
             if (error == 10) {
                 Dialog.Instance.ShowErrorDialog("Lỗi", "Lỗi kết nối đến biến tần", () =>
                 {
+                    Dialog.Instance.HideDialog();
                     SceneManager.LoadSceneAsync(0);
                 });
             }

@@ -322,6 +322,8 @@ public class JobTests
             Assert.Equal(0, SocketManager.dataType);
             app.Do("tap singleButton");
             Assert.True(App.Until(() => Player.loadedScene == 0));
+            App.Frame();
+            Assert.DoesNotContain("dialog", app.Screen);
         }
     }
 
