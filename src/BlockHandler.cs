@@ -1598,12 +1598,12 @@ public class BlockHandler : MonoBehaviour
                         values[6].SetSize();
                         values[7].SetRow("Điện áp acquy xả lại khi có lưới", discharge_cutoff_voltage.battery_re_discharging_voltage_when_grid_on / 10f + " V"); 
                         values[7].SetSize();
-                        // Priority "1" and "2" have their own text. Every other value, including
-                        // empty, falls through to Load–Grid–Bat.
-                        if(pv_energy_supply_priority.priority.Equals("1"))
+                        // The priority byte holds an ASCII character: "1" and "2" have their own
+                        // text. Every other value, including empty, falls through to Load–Grid–Bat.
+                        if(Encoding.ASCII.GetString(new byte[] { pv_energy_supply_priority.priority }).Equals("1"))
                         {
                             values[8].SetRow("Tải ưu tiên", "Bat – Load –Grid");
-                        }else if(pv_energy_supply_priority.priority.Equals("2"))
+                        }else if(Encoding.ASCII.GetString(new byte[] { pv_energy_supply_priority.priority }).Equals("2"))
                         {
                             values[8].SetRow("Tải ưu tiên", "Load – Bat – Grid");
                         }

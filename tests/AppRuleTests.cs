@@ -283,6 +283,23 @@ public class AppRuleTests
         }
     }
 
+    [Theory]
+    [InlineData(49, "Bat – Load –Grid")]
+    [InlineData(50, "Load – Bat – Grid")]
+    [InlineData(0, "Load – Grid – Bat")]
+    public void Model5PriorityIsReadAsACharacter(int priority, string shown)
+    {
+        var status = new Dictionary<string, object>
+        {
+            { "current_status.device_status", "00010101" }, { "function_status.function_status", "1111111" }, { "pv_energy_supply_priority.priority", priority }
+        };
+        using (var app = new App(App.Inverter(5, ("status", status))))
+        {
+            app.LogIn();
+            Assert.True(app.Shows("UTILITIES/8: Tải ưu tiên | " + shown + "\n"), app.Screen);
+        }
+    }
+
     [Fact]
     public void PrivateSettingSendsEachCommandStringAndTimesOut()
     {
