@@ -220,10 +220,7 @@ namespace UnityEngine
         {
             Time.time = (float)clock.Elapsed.TotalSeconds + skipped;
             Input.NextFrame();
-            foreach (MonoBehaviour b in behaviours.ToList())
-            {
-                if (b.enabledState && !b.started && !b.destroyed) { b.started = true; Call(b, "Start"); }
-            }
+            StartNew();
             foreach (MonoBehaviour b in behaviours.ToList())
             {
                 if (b.enabledState && b.started && !b.destroyed) Call(b, "Update");
@@ -247,10 +244,20 @@ namespace UnityEngine
                 }
                 loadedScene = index;
                 Build(scenes[index]);
+                // A loaded scene starts before its first frame shows, so no input comes before Start.
+                StartNew();
             }
             else if (pendingLoad != null)
             {
                 pendingLoad.progress = 0.9f;
+            }
+        }
+
+        private static void StartNew()
+        {
+            foreach (MonoBehaviour b in behaviours.ToList())
+            {
+                if (b.enabledState && !b.started && !b.destroyed) { b.started = true; Call(b, "Start"); }
             }
         }
 
