@@ -162,19 +162,21 @@ public class JobTests
     }
 
     [Fact]
-    public void AnalyticPeriodGivesMonthAndYearSlots()
+    public void AnalyticPeriodGivesMonthAndYearSlotsOfAveragedReadings()
     {
-        using (var app = new App(Analytics()))
+        var inverter = Analytics();
+        inverter["history"] = new[] { Record(Today + " 12:00:00", 526), Record(Other.ToString("yyyy-MM-dd") + " 09:00:00", 480), Record(Today + " 06:00:00", 500) };
+        using (var app = new App(inverter))
         {
             ToAnalytics(app);
             GraphData voltage = Commands.Find("VoltageGraph").GetComponent<GraphChart>().DataSource;
             app.Do("tap AnalyticType/7");
-            Assert.True(App.Until(() => voltage.Categories[0].Value.Count == 2));
+            Assert.True(App.Until(() => voltage.Categories[0].Value.Count == 2 && voltage.Categories[0].Value[0].Key.TimeOfDay == TimeSpan.Zero));
             Assert.Contains(new KeyValuePair<DateTime, double>(Other.Date, 48), voltage.Categories[0].Value);
-            Assert.Contains(new KeyValuePair<DateTime, double>(Now.Date, 52.6f), voltage.Categories[0].Value);
+            Assert.Contains(new KeyValuePair<DateTime, double>(Now.Date, 51.3f), voltage.Categories[0].Value);
             app.Do("tap AnalyticType/8");
             Assert.True(App.Until(() => voltage.Categories[0].Value.Count == 1));
-            Assert.Equal(First, voltage.Categories[0].Value[0].Key);
+            Assert.Equal(new KeyValuePair<DateTime, double>(First, 50.2f), voltage.Categories[0].Value[0]);
             Assert.Equal(new[] { "7", "8" }, app.Requests.Select(r => r.Split(' ')[0]).Where(id => id == "7" || id == "8"));
         }
     }

@@ -123,16 +123,24 @@ public class GatewayServer
         else if (req.msg_id >= 6 && req.msg_id <= 10)
         {
             Type t = req.msg_id <= 8 ? Avg[model] : Generated[model];
+            bool yearly = req.msg_id == 8 || req.msg_id == 10;
+            // 7 and 9 give one record a day, 8 and 10 one a month, from the readings of that day or month.
+            var periods = new SortedDictionary<DateTime, List<JsonElement>>();
             JsonElement list;
             if (root.TryGetProperty(req.msg_id <= 8 ? "history" : "generated", out list))
                 foreach (JsonElement e in list.EnumerateArray())
                 {
                     DateTime d = DateTime.ParseExact(e.GetProperty("date_time").GetString(), Format, CultureInfo.InvariantCulture);
                     bool same = d.Year == when.Year
-                        && (req.msg_id == 8 || req.msg_id == 10 || d.Month == when.Month)
+                        && (yearly || d.Month == when.Month)
                         && (req.msg_id != 6 || d.Day == when.Day);
-                    if (same) records.Add(Fill(t, e));
+                    if (!same) continue;
+                    if (req.msg_id == 6) { records.Add(Fill(t, e)); continue; }
+                    DateTime start = yearly ? new DateTime(d.Year, d.Month, 1) : d.Date;
+                    if (!periods.ContainsKey(start)) periods[start] = new List<JsonElement>();
+                    periods[start].Add(e);
                 }
+            foreach (var period in periods) records.Add(Fill(t, Combine(period.Key, period.Value, req.msg_id >= 9)));
             head.msg_num = (ushort)records.Count;
         }
         else if (req.msg_id == 11)
@@ -154,6 +162,24 @@ public class GatewayServer
         List<byte> bytes = new List<byte>(Utils.GetBytesFromStruct(head));
         foreach (object r in records) bytes.AddRange(Utils.GetBytesFromStruct(r));
         return bytes.ToArray();
+    }
+
+    // One record for a day or month: date_time its start at 00:00:00, each number the sum of the
+    // readings (energy) or their rounded average; other fields as the last reading has them.
+    static JsonElement Combine(DateTime start, List<JsonElement> readings, bool sum)
+    {
+        var values = new Dictionary<string, object>();
+        foreach (JsonElement e in readings)
+            foreach (JsonProperty p in e.EnumerateObject())
+            {
+                object before;
+                values.TryGetValue(p.Name, out before);
+                values[p.Name] = p.Value.ValueKind == JsonValueKind.Number ? (before as double? ?? 0) + p.Value.GetDouble() : (object)p.Value;
+            }
+        foreach (string key in new List<string>(values.Keys))
+            if (values[key] is double && !sum) values[key] = Math.Round((double)values[key] / readings.Count, MidpointRounding.AwayFromZero);
+        values["date_time"] = start.ToString(Format, CultureInfo.InvariantCulture);
+        return JsonSerializer.SerializeToElement(values);
     }
 
     // Builds a boxed T and sets every "a.b.c" path named in obj; unnamed fields stay 0 / empty.
