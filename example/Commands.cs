@@ -43,8 +43,8 @@ public static class Commands
                 Player.Pause(words[0] == "pause");
                 break;
             case "wait":
-                float end = Time.time + float.Parse(words[1], CultureInfo.InvariantCulture);
-                while (Time.time < end) yield return null;
+                float end = Time.realtimeSinceStartup + float.Parse(words[1], CultureInfo.InvariantCulture);
+                while (Time.realtimeSinceStartup < end) yield return null;
                 break;
             case "screen":
                 Console.Write(Screen());

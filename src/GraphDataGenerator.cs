@@ -300,8 +300,8 @@ public class GraphDataGenerator : MonoBehaviour
         }
 
         // Axis settings are applied through the main-thread queue, and the point filling then runs
-        // through Loom.RunAsync. The batch opened before this callback is closed only at the end
-        // of that async block.
+        // there too, a frame later, since the engine's objects and Random belong to the main
+        // thread. The batch opened before this callback is closed only at the end of that block.
         Loom.QueueOnMainThread(() =>
         {
             if (type == global::GenerateData.GENERATE_DATA_TYPE_DAY)
@@ -322,7 +322,7 @@ public class GraphDataGenerator : MonoBehaviour
                 GetComponent<HorizontalAxis>().SubDivisions.Total = 4;
             }
 
-            Loom.RunAsync(() =>
+            Loom.QueueOnMainThread(() =>
             {
                 if (graphType == GRAPH_TYPE_ACQUY_VOLTAGE)
                 {

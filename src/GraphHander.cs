@@ -53,7 +53,8 @@ public class GraphHander : MonoBehaviour
 		Loom.QueueOnMainThread (() => {			
 			if (datas != null && graphGen != null)
 			{				
-				Loom.RunAsync (() => {
+				// The graph is the engine's, so it is filled on the main thread.
+				Loom.QueueOnMainThread (() => {
 					try{
 						graphGen.GenerateData (datas, id);	
 						previousData = datas;

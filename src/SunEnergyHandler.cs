@@ -46,14 +46,19 @@ public class SunEnergyHandler : MonoBehaviour {
         Invoke("GetData", 0.5f);
     }
 
+    private float pauseTime;
+
     void OnApplicationPause(bool pauseStatus) {
         // If the app stays paused for 300 seconds, the socket is released and scene 0 reloads.
-        // Resuming before then cancels this.
+        // Game time stands still while paused, so on resume the time away is measured in real
+        // time; resuming before then does nothing.
         if (pauseStatus) {
+            pauseTime = Time.realtimeSinceStartup;
             Invoke("Restart", 300);
         }
         else {
             CancelInvoke("Restart");
+            if (Time.realtimeSinceStartup - pauseTime >= 300) Restart();
         }
     }
 

@@ -341,6 +341,7 @@ public class JobTests
             Assert.Equal(1, Player.loadedScene);
             app.Do("pause");
             Player.Skip(301);
+            app.Do("resume");
             Assert.True(App.Until(() => Player.loadedScene == 0));
             Assert.Equal(0, SocketManager.dataType);
         }

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Text.Json;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -189,6 +190,9 @@ namespace UnityEngine
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static bool building;
         internal static float skipped;
+        // While paused no frame runs and game time stands still; real time goes on.
+        private static float pausedAt = -1, pausedFor;
+        internal static Thread mainThread;
         internal static AsyncOperation pendingLoad;
 
         public static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
@@ -210,15 +214,20 @@ namespace UnityEngine
         public static void Build(Action builder)
         {
             int first = behaviours.Count;
+            mainThread = Thread.CurrentThread;
             building = true;
             try { builder(); }
             finally { building = false; }
             foreach (MonoBehaviour behaviour in behaviours.Skip(first).ToList()) Wake(behaviour);
         }
 
+        internal static float Realtime { get { return (float)clock.Elapsed.TotalSeconds + skipped; } }
+
         public static void Frame()
         {
-            Time.time = (float)clock.Elapsed.TotalSeconds + skipped;
+            mainThread = Thread.CurrentThread;
+            if (pausedAt >= 0) return;
+            Time.time = Realtime - pausedFor;
             Input.NextFrame();
             StartNew();
             foreach (MonoBehaviour b in behaviours.ToList())
@@ -261,9 +270,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause to every enabled behaviour.</summary>
+        /// <summary>Sends OnApplicationPause to every enabled behaviour; frames stop until resumed.</summary>
         public static void Pause(bool paused)
         {
+            if (paused && pausedAt < 0) pausedAt = Realtime;
+            else if (!paused && pausedAt >= 0) { pausedFor += Realtime - pausedAt; pausedAt = -1; }
             foreach (MonoBehaviour b in behaviours.Where(b => b.enabledState).ToList()) Call(b, "OnApplicationPause", paused);
         }
 
@@ -274,6 +285,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             invokes.Clear();
             pendingLoad = null;
+            Pause(false);
             loadedScene = -1;
             quit = false;
             Loom.Clear();
@@ -449,6 +461,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
+        public static float realtimeSinceStartup { get { return Player.Realtime; } }
     }
 
     public static class Debug
@@ -544,8 +557,14 @@ namespace UnityEngine
     {
         private static readonly System.Random random = new System.Random();
 
-        public static int Range(int min, int max) { lock (random) return random.Next(min, max); }
-        public static float Range(float min, float max) { lock (random) return min + (float)random.NextDouble() * (max - min); }
+        public static int Range(int min, int max) { MainThread("RandomRangeInt"); lock (random) return random.Next(min, max); }
+        public static float Range(float min, float max) { MainThread("Range"); lock (random) return min + (float)random.NextDouble() * (max - min); }
+
+        // As in the engine, which throws when a script calls it from another thread.
+        private static void MainThread(string name)
+        {
+            if (Thread.CurrentThread != Player.mainThread) throw new InvalidOperationException(name + " can only be called from the main thread.");
+        }
     }
 
     public static class Mathf
