@@ -6,7 +6,7 @@ public class ReceiveHandler : MonoBehaviour {
 
     public static ReceiveHandler Instance() {
         if (instance == null) {
-            instance = new ReceiveHandler();
+            instance = new GameObject("ReceiveHandler").AddComponent<ReceiveHandler>();
         }
         return instance;
     }				    	

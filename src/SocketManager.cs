@@ -54,6 +54,9 @@ public class SocketManager : MonoBehaviour {
 	public string currentPassword = string.Empty;
 
 	private static Thread activeThread;
+	// One request and its answer at a time: threads that share the stream would take each
+	// other's bytes. Release starts a new one, so a read left blocked on an old socket holds no one.
+	private static object exchangeLock = new object();
 
 	public static Action<int> SocketCallback;
 	public static Action<object> GeneralStatusCallback;
@@ -91,8 +94,8 @@ public class SocketManager : MonoBehaviour {
 
 				this.currentPassword = password;
 			}
-			else {
-				// Callback by connect fail
+			else if (client != null) {
+				// Callback by connect fail, unless ConnectCallback has released and reported it
 				if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); }
 
 				Release();
@@ -100,6 +103,8 @@ public class SocketManager : MonoBehaviour {
 		}
 		catch (Exception exc) {
 			Debug.Log(exc.Message);
+
+			if(SocketCallback != null) { SocketCallback(LOG_IN_FAIL); }
 		}
 	}
 
@@ -111,18 +116,14 @@ public class SocketManager : MonoBehaviour {
 		bool result = false;
 
 		IPAddress ipAddress;
-		if (address.Split('.').Length >= 4)
-		{
-			ipAddress = IPAddress.Parse(address);
-		}
-		else
+		if (!IPAddress.TryParse(address, out ipAddress))
 		{
 			IPHostEntry ipHostEntry = Dns.GetHostEntry(address);
 			ipAddress = ipHostEntry.AddressList[0];
 		}
 		IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, int.Parse(port));
 
-		client = new TcpClient();
+		client = new TcpClient(ipAddress.AddressFamily);
 		client.ReceiveBufferSize = 500000;
 		client.BeginConnect(ipAddress, int.Parse(port), new AsyncCallback(ConnectCallback), client);
 
@@ -186,7 +187,7 @@ public class SocketManager : MonoBehaviour {
 			int packetSize = Marshal.SizeOf(typeof(Struct._message_return_header));
 			byte[] packet = new byte[packetSize];
 
-			if(client.GetStream().Read(packet, 0, packet.Length) > 0) {
+			if(Utils.ReadAll(client.GetStream(), packet) == packet.Length) {
 				OnReceiveResponse(packet);
 				return true;
 			}
@@ -212,6 +213,7 @@ public class SocketManager : MonoBehaviour {
 
 		StopGetGeneralStatus();
 		StopPing();
+		exchangeLock = new object();
 
 		if(connectDone != null) {
 			connectDone.Close();
@@ -241,6 +243,7 @@ public class SocketManager : MonoBehaviour {
 		eventPacket.str1 = username;
 		eventPacket.str2 = password;
 
+		lock(exchangeLock)
 		if(SendCommand(Utils.GetBytesFromStruct(eventPacket))) {
 			if(ReceiveResponse()) {
 			}
@@ -259,6 +262,7 @@ public class SocketManager : MonoBehaviour {
 		GCHandle handle = GCHandle.Alloc(packet, GCHandleType.Pinned);
 		Struct._message_return_header read = (Struct._message_return_header) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 			typeof(Struct._message_return_header));
+		handle.Free();
 
 		Debug.Log(read.msg_status + " " + read.error_code);
 
@@ -295,7 +299,7 @@ public class SocketManager : MonoBehaviour {
 					}
 
 					receiveBytes = new byte[size];
-					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					Utils.ReadAll(client.GetStream(), receiveBytes);
 					OnParseGeneraStatus(receiveBytes, true);
 
 					while(client.Available > 0) {
@@ -327,7 +331,7 @@ public class SocketManager : MonoBehaviour {
 						break;
 					}
 
-					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					Utils.ReadAll(client.GetStream(), receiveBytes);
 					OnParseGeneraStatus(receiveBytes, false);
 
 					while(client.Available > 0) {
@@ -447,11 +451,11 @@ public class SocketManager : MonoBehaviour {
 
 							} break;
 						case 5: {
-								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV2_pg_data))];
+								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV5_pg_data))];
 							} break;
 						}
 
-						client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+						Utils.ReadAll(client.GetStream(), receiveBytes);
 						OnParsetPG(receiveBytes);
 					}
 
@@ -472,7 +476,7 @@ public class SocketManager : MonoBehaviour {
 			case 13: {
 
 					receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV5_day_peak))];
-					client.GetStream().Read(receiveBytes, 0, receiveBytes.Length);
+					Utils.ReadAll(client.GetStream(), receiveBytes);
 					System.Runtime.InteropServices.GCHandle dayPeakhandle = System.Runtime.InteropServices.GCHandle.Alloc(receiveBytes, 
 						System.Runtime.InteropServices.GCHandleType.Pinned);
 					Struct._ISV5_day_peak dayPeak = (Struct._ISV5_day_peak) System.Runtime.InteropServices.Marshal.PtrToStructure(dayPeakhandle.AddrOfPinnedObject(), 
@@ -511,8 +515,6 @@ public class SocketManager : MonoBehaviour {
 				} break;
 			};
 		}
-
-		handle.Free();
 	}
 
 	private void OnParseGeneraStatus(byte[] packet, bool isGeneral) {
@@ -665,6 +667,7 @@ public class SocketManager : MonoBehaviour {
 			Loom.RunAsync(() => {
 				Struct._message_request_header requestPacket = new Struct._message_request_header();
 				requestPacket.msg_id = 5;
+				lock(exchangeLock)
 				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 					ReceiveResponse();
 				}
@@ -697,11 +700,16 @@ public class SocketManager : MonoBehaviour {
 		StopGetGeneralStatus();
 
 		timer = new System.Threading.Timer((obj) => {
+			// A request still reading its answer is left to finish: an interrupt would not stop the
+			// read cleanly, and two threads would read the one stream.
+			Thread previous = activeThread;
+			if(previous != null && previous.IsAlive) return;
 			KillActiveThread();
 
 			activeThread = new Thread(() => {
 				Struct._message_request_header requestPacket = new Struct._message_request_header();
 				requestPacket.msg_id = 2;
+				lock(exchangeLock)
 				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 					 Debug.Log("Send");
 
@@ -756,6 +764,7 @@ public class SocketManager : MonoBehaviour {
 			requestPacket.msg_id = (byte) msgID;
 			requestPacket.str1 = requestDateTime.ToString("yyyy-MM-dd HH:mm:ss");
 
+			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();
 			}
@@ -775,6 +784,7 @@ public class SocketManager : MonoBehaviour {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
 			requestPacket.msg_id = (byte) msgID;
 			requestPacket.str1 = requestDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();
 			}
@@ -809,6 +819,7 @@ public class SocketManager : MonoBehaviour {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
 			requestPacket.msg_id = 11;
 			requestPacket.str1 = command;
+			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();
 			}
@@ -824,6 +835,7 @@ public class SocketManager : MonoBehaviour {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
 			requestPacket.msg_id = 12;
 			requestPacket.str1 = newPassword;
+			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();
 			}
@@ -838,6 +850,7 @@ public class SocketManager : MonoBehaviour {
 		activeThread = new Thread(() => {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
 			requestPacket.msg_id = 13;
+			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();
 			}

@@ -43,8 +43,8 @@ public class Test : MonoBehaviour
         // The list is static, so each run clears it first.
         isv1_vecs.Clear();
 
+        TcpClient clientSocket = new TcpClient();
         try {
-            TcpClient clientSocket = new TcpClient();
             clientSocket.Connect(host, port);
             Stream networkStream = clientSocket.GetStream();
             Console.WriteLine("Connected to inverter gateway Server.");
@@ -58,9 +58,8 @@ public class Test : MonoBehaviour
             networkStream.Write(req_bytes, 0, req_size);
 
             byte[] return_bytes = new byte[return_size];
-            int bytes_recv = networkStream.Read(return_bytes, 0, return_size);
-            // A short header read ends the run, since Stream.Read may return fewer bytes than
-            // requested.
+            int bytes_recv = Utils.ReadAll(networkStream, return_bytes);
+            // A short header read, where the stream ended, ends the run.
             if (bytes_recv == return_size) {
                 TestISM.DataStruct._message_return_header return_header = dataStruct.MsgReturnHeaderFromBytes(return_bytes);
 
@@ -74,7 +73,7 @@ public class Test : MonoBehaviour
                         networkStream.Write(req_bytes, 0, req_size);
 
                         return_bytes = new byte[return_size];
-                        bytes_recv = networkStream.Read(return_bytes, 0, return_size);
+                        bytes_recv = Utils.ReadAll(networkStream, return_bytes);
 
                         if (bytes_recv == return_size) {
                             return_header = dataStruct.MsgReturnHeaderFromBytes(return_bytes);
@@ -120,6 +119,7 @@ public class Test : MonoBehaviour
         }
         catch (Exception exep) {
             Debug.Log("Error: " + exep);
+            clientSocket.Close();
         }
     }
 

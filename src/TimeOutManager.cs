@@ -19,16 +19,18 @@ public class TimeOutManager {
     public void StartTimeOut(int second, Action action) {
         StopTimeOut();
         
-        timer = new Timer();
+        Timer started = new Timer();
+        timer = started;
         // System.Timers.Timer raises Elapsed on a thread-pool thread, so callers queue UI work
-        // through Loom.
-        timer.Elapsed += (a, b) => {
+        // through Loom. The handler stops its own timer and clears the field only while it still
+        // holds that timer, so a timeout started or stopped meanwhile is kept.
+        started.Elapsed += (a, b) => {
             action.Invoke();
-            timer.Stop();
-            timer = null;
+            started.Stop();
+            System.Threading.Interlocked.CompareExchange(ref timer, null, started);
         };
-        timer.Interval = second*1000;
-        timer.Start();
+        started.Interval = second*1000;
+        started.Start();
     }
 
     public void StopTimeOut() {

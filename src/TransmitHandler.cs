@@ -8,7 +8,7 @@ public class TransmitHandler : MonoBehaviour {
     /// </summary>
     public static TransmitHandler Instance() {
         if (instance == null) {
-            instance = new TransmitHandler();
+            instance = new GameObject("TransmitHandler").AddComponent<TransmitHandler>();
         }
         return instance;
     }

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using System.Text;
+using System.IO;
 using Prime31.TransitionKit;
 using System.Runtime.InteropServices;
 
@@ -18,11 +19,23 @@ public class Utils : MonoBehaviour {
 
         IntPtr buffer = Marshal.AllocHGlobal(rawsize);
 
-        Marshal.StructureToPtr(structObject, buffer, true);
+        Marshal.StructureToPtr(structObject, buffer, false);
         Marshal.Copy(buffer, rawdatas, 0, rawsize);
         Marshal.FreeHGlobal(buffer);
 
         return rawdatas;
+    }
+
+    /// <summary>
+    /// Reads until the buffer is full or the stream ends, since one Read may return only part of
+    /// what was sent. Returns the number of bytes read.
+    /// </summary>
+    public static int ReadAll(Stream stream, byte[] buffer) {
+        int offset = 0, count;
+        while (offset < buffer.Length && (count = stream.Read(buffer, offset, buffer.Length - offset)) > 0) {
+            offset += count;
+        }
+        return offset;
     }
 
     public static string GetArrayString(byte[] array) {

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading;
 using UnityEngine;
@@ -23,9 +25,15 @@ public sealed class App : IDisposable
     private readonly string folder = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
     private readonly StringWriter log = new StringWriter();
     public readonly GatewayServer Gateway;
+    private readonly Pieces pieces;
+    /// <summary>The port the app reaches the gateway on.</summary>
+    public readonly int Port;
 
-    /// <summary>Starts the app at the login screen, with a gateway for the given inverter.</summary>
-    public App(Dictionary<string, object> inverter = null)
+    /// <summary>
+    /// Starts the app at the login screen, with a gateway for the given inverter, whose answers
+    /// come in pieces when asked.
+    /// </summary>
+    public App(Dictionary<string, object> inverter = null, bool inPieces = false)
     {
         Directory.CreateDirectory(folder);
         Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(folder, "prefs.json"));
@@ -40,6 +48,8 @@ public sealed class App : IDisposable
             File.WriteAllText(file, JsonSerializer.Serialize(inverter));
             Gateway = new GatewayServer(0, file, TextWriter.Synchronized(log));
             Gateway.Start();
+            Port = Gateway.Port;
+            if (inPieces) Port = (pieces = new Pieces(Gateway.Port)).Port;
         }
         Scenes.Register();
         SceneManager.LoadSceneAsync(0);
@@ -97,7 +107,7 @@ public sealed class App : IDisposable
     /// </summary>
     public void LogIn(bool status = true)
     {
-        Do("tap OpenCloseObjectAnimation", "type mAddress 127.0.0.1", "type mPort " + Gateway.Port, "tap SaveSetting",
+        Do("tap OpenCloseObjectAnimation", "type mAddress 127.0.0.1", "type mPort " + Port, "tap SaveSetting",
             "type mUserName " + User, "type mPassword " + Password, "tap mRememberPassword", "tap LogIn");
         Assert.True(Until(() => Player.loadedScene == 1), Screen);
         Assert.True(!status || Until(() => SocketManager.canChangeTab), Screen);
@@ -117,6 +127,61 @@ public sealed class App : IDisposable
         Player.Reset();
         TimeOutManager.GetInstance().StopTimeOut();
         if (Gateway != null) Gateway.Stop();
+        if (pieces != null) pieces.Stop();
         Directory.Delete(folder, true);
     }
+}
+
+/// <summary>
+/// Stands between the app and the gateway and hands each answer on three bytes at a time, a
+/// millisecond apart, as a slow network does.
+/// </summary>
+public sealed class Pieces
+{
+    private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+    public readonly int Port;
+
+    public Pieces(int gatewayPort)
+    {
+        listener.Start();
+        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient app = listener.AcceptTcpClient(), gateway = new TcpClient("127.0.0.1", gatewayPort);
+                    app.NoDelay = true;
+                    Pass(app, gateway, 103);
+                    Pass(gateway, app, 3);
+                }
+            }
+            catch (Exception) { }
+        }) { IsBackground = true }.Start();
+    }
+
+    static void Pass(TcpClient from, TcpClient to, int piece)
+    {
+        new Thread(() =>
+        {
+            var buffer = new byte[4096];
+            try
+            {
+                for (int n; (n = from.GetStream().Read(buffer, 0, buffer.Length)) > 0; )
+                {
+                    for (int i = 0; i < n; i += piece)
+                    {
+                        to.GetStream().Write(buffer, i, Math.Min(piece, n - i));
+                        Thread.Sleep(1);
+                    }
+                }
+            }
+            catch (Exception) { }
+            from.Close();
+            to.Close();
+        }) { IsBackground = true }.Start();
+    }
+
+    public void Stop() { listener.Stop(); }
 }

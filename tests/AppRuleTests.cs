@@ -4,8 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using ChartAndGraph;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,37 +63,16 @@ public class AppRuleTests
     [Fact]
     public void AnalyticReplyArrivingInPiecesGivesEveryRecord()
     {
-        var server = new TcpListener(IPAddress.Loopback, 0);
-        server.Start();
         var times = new[] { "2026-12-13 06:00:00", "2026-12-13 07:00:00", "2026-12-13 08:00:00" };
-        new Thread(() =>
-        {
-            using (TcpClient client = server.AcceptTcpClient())
-            {
-                NetworkStream stream = client.GetStream();
-                var request = new byte[103];
-                for (int got = 0; got < 103; ) got += stream.Read(request, got, 103 - got);
-                stream.Write(Bytes(new Struct._message_return_header { msg_id = 3, msg_status = 17, error_code = 1 }));
-                for (int got = 0; got < 103; ) got += stream.Read(request, got, 103 - got);
-                var reply = new List<byte>(Bytes(new Struct._message_return_header { msg_id = 6, msg_status = 17, msg_num = 3 }));
-                foreach (string time in times) reply.AddRange(Bytes(new Struct._ISV1_avg_current_status { date_time = time }));
-                for (int i = 0; i < reply.Count; i += 7)
-                {
-                    stream.Write(reply.Skip(i).Take(7).ToArray());
-                    Thread.Sleep(2);
-                }
-                Thread.Sleep(500);
-            }
-        }) { IsBackground = true }.Start();
-
-        using (var app = new App())
+        var history = times.Select(time => new Dictionary<string, object> { { "date_time", time } }).ToArray();
+        using (var app = new App(App.Inverter(1, ("history", history)), true))
         {
             List<object> records = null;
             Action<List<object>, int> callback = (datas, id) => records = datas;
             SocketManager.AnalyticCallback += callback;
             try
             {
-                SocketManager.Instance.StartLogIn("admin", "x", "127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port.ToString());
+                SocketManager.Instance.StartLogIn(App.User, App.Password, "127.0.0.1", app.Port.ToString());
                 Assert.Equal(1, SocketManager.dataType);
                 SocketManager.canChangeTab = true;
                 SocketManager.Instance.StartGetAnalytic(new DateTime(2026, 12, 13), 6);
@@ -105,7 +82,6 @@ public class AppRuleTests
             finally
             {
                 SocketManager.AnalyticCallback -= callback;
-                server.Stop();
             }
         }
     }

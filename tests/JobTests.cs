@@ -84,6 +84,9 @@ public class JobTests
             app.Do("tap singleButton", "wait 0.3", "tap OpenCloseObjectAnimation", "type mAddress 127.0.0.1",
                 "type mPort " + app.Gateway.Port, "tap SaveSetting", "type mPassword", "tap LogIn");
             Assert.Contains("dialog: Lỗi / Tên hoặc mật khẩu không hợp lệ.", app.Screen);
+            app.Do("tap singleButton", "wait 0.3", "tap OpenCloseObjectAnimation", "type mPort x", "tap SaveSetting", "type mPassword x", "tap LogIn");
+            Assert.True(app.Shows("dialog: Lỗi / Có lỗi xảy ra. Hãy thử lại."));
+            Assert.DoesNotContain("loading", app.Screen);
             app.Do("tap singleButton", "wait 0.3");
 
             app.LogIn();
@@ -115,15 +118,37 @@ public class JobTests
     [Fact]
     public void StatusShowsTheRecordOfTheLoggedInModel()
     {
-        using (var app = new App(App.Inverter(1, ("status", Status1))))
+        // The answers come in pieces, and a poll that falls due while the last is read is skipped.
+        using (var app = new App(App.Inverter(1, ("status", Status1)), true))
         {
-            app.LogIn();
-            Assert.True(app.Shows("SYSTEM_INFORMATION/3: Đầu vào danh định | 221.4 V / 109.2 A"), app.Screen);
-            string screen = app.Screen;
-            Assert.Contains("SYSTEM_INFORMATION/1: Serial Number | SN-42", screen);
-            Assert.Contains("SYSTEM_INFORMATION/5: Phiên bản phần mềm giám sát | 7", screen);
-            Assert.Contains("CURRENT_STATUS/8: Điện áp acquy | 52.1 V", screen);
-            Assert.Contains("WARNING_STATUS/row: Tên cảnh báo | Quạt ngừng", screen);
+            var records = new List<string>();
+            Action<object> seen = record => { lock (records) records.Add(Convert.ToBase64String(Utils.GetBytesFromStruct(record))); };
+            SocketManager.GeneralStatusCallback += seen;
+            try
+            {
+                app.LogIn();
+                Assert.True(app.Shows("SYSTEM_INFORMATION/3: Đầu vào danh định | 221.4 V / 109.2 A"), app.Screen);
+                string screen = app.Screen;
+                Assert.Contains("SYSTEM_INFORMATION/1: Serial Number | SN-42", screen);
+                Assert.Contains("SYSTEM_INFORMATION/5: Phiên bản phần mềm giám sát | 7", screen);
+                Assert.Contains("CURRENT_STATUS/8: Điện áp acquy | 52.1 V", screen);
+                Assert.Contains("WARNING_STATUS/row: Tên cảnh báo | Quạt ngừng", screen);
+
+                var poll = (Timer)typeof(SocketManager).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                int polls = app.Requests.Count(r => r == "2 "), before = records.Count;
+                poll.Change(0, 10000);
+                Thread.Sleep(50);
+                poll.Change(0, 10000);
+                Assert.True(App.Until(() => records.Count > before));
+                app.Do("wait 0.5");
+                Assert.Equal(polls + 1, app.Requests.Count(r => r == "2 "));
+                lock (records) Assert.All(records, record => Assert.Equal(records[0], record));
+                Assert.Equal(1, Player.loadedScene);
+            }
+            finally
+            {
+                SocketManager.GeneralStatusCallback -= seen;
+            }
         }
     }
 
@@ -364,14 +389,14 @@ public class JobTests
     {
         var inverter = App.Inverter(1, ("history", new[] { Record(Today + " 08:00:00", 500) }));
         inverter["password"] = "<PASSWORD>";
-        using (var app = new App(inverter))
+        using (var app = new App(inverter, true))
         {
             var log = new StringWriter();
             TextWriter error = Console.Error;
             Console.SetError(TextWriter.Synchronized(log));
             try
             {
-                Player.scenes[0] = () => Scenes.Diagnostic("127.0.0.1", app.Gateway.Port);
+                Player.scenes[0] = () => Scenes.Diagnostic("127.0.0.1", app.Port);
                 SceneManager.LoadSceneAsync(0);
                 App.Frame();
                 Player.Skip(2);

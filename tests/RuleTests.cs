@@ -33,6 +33,14 @@ public class RuleTests
     }
 
     [Fact]
+    public void ATimeOutStartedAsAnotherEndsStillFires()
+    {
+        var fired = new System.Threading.ManualResetEventSlim();
+        TimeOutManager.GetInstance().StartTimeOut(1, () => TimeOutManager.GetInstance().StartTimeOut(1, fired.Set));
+        Assert.True(fired.Wait(5000));
+    }
+
+    [Fact]
     public void RainbowWalksTheHueAndClamps()
     {
         Assert.Equal(new Color(1, 0, 0), SettingRow.Rainbow(0f));
