@@ -279,6 +279,7 @@ public class BlockHandler : MonoBehaviour
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
                             row.GetComponent<RowCallback>().SetRow("Cảnh báo hệ thống", "Không");
+                            gameObject.GetComponent<LayoutElement>().preferredHeight = 200;
                         } else
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
@@ -382,8 +383,7 @@ public class BlockHandler : MonoBehaviour
                             }
 
                             // The height is 200 plus 50 for each listed warning, for example 3
-                            // warnings give 350. It is set only when warnings exist, so after all
-                            // warnings clear the last larger height remains.
+                            // warnings give 350; with no warning it is 200.
                             gameObject.GetComponent<LayoutElement>().preferredHeight = 200 + 50 * count;
                         }
 
@@ -673,6 +673,7 @@ public class BlockHandler : MonoBehaviour
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
                             row.GetComponent<RowCallback>().SetRow("Cảnh báo hệ thống", "Không");
+                            gameObject.GetComponent<LayoutElement>().preferredHeight = 200;
                         }
                         else
                         {
@@ -1022,7 +1023,7 @@ public class BlockHandler : MonoBehaviour
                             (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
                             + (float)(system_information.ac_output_rating_current / 10f) + " A / "
                             + (float)(system_information.ac_output_rating_freq / 10f) + " Hz");
-                        values[6].SetRow("Tải tiêu thụ", system_information.output_apparent_power + " VA / " + system_information.output_active_power + " kW");
+                        values[6].SetRow("Tải tiêu thụ", system_information.output_apparent_power + " VA / " + system_information.output_active_power / 1000f + " kW");
                         values[7].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
 
                         switch (system_information.machine_type)
@@ -1069,6 +1070,7 @@ public class BlockHandler : MonoBehaviour
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
                             row.GetComponent<RowCallback>().SetRow("Cảnh báo hệ thống", "Không");
+                            gameObject.GetComponent<LayoutElement>().preferredHeight = 200;
                         }
                         else
                         {
@@ -1152,9 +1154,8 @@ public class BlockHandler : MonoBehaviour
                         values[9].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
                         values[TYPE_EXTRA_PARAMS].SetRow("Dòng xả acquy", current_status.battery_discharge_current + " A");
                         values[TYPE_UTILITIES].SetRow("Dòng sạc acquy", current_status.battery_charging_current + " A");
-                        // This multiplies the raw PV current by the raw voltage, which is still in
-                        // tenths of a volt, and labels the product W.
-                        values[TYPE_FUNCTION_STATUS].SetRow("Dòng sạc PV", current_status.pv1_input_current * current_status.pv1_input_voltage + " W");
+                        // The PV current times the voltage, which comes in tenths of a volt, in W.
+                        values[TYPE_FUNCTION_STATUS].SetRow("Dòng sạc PV", current_status.pv1_input_current * current_status.pv1_input_voltage / 10f + " W");
                         values[13].SetRow("PV cực đại", (float)status.day_peak.day_peak / 1000f + " kW / " + status.day_peak.datetime);
                         values[14].SetRow("Phiên bản eeprom", current_status.eeprom_version + "");
                         
@@ -1343,6 +1344,7 @@ public class BlockHandler : MonoBehaviour
                         {
                             GameObject row = Instantiate(rowPrefab, transform, false);
                             row.GetComponent<RowCallback>().SetRow("Cảnh báo hệ thống", "Không");
+                            gameObject.GetComponent<LayoutElement>().preferredHeight = 200;
                         }
                         else
                         {

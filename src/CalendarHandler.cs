@@ -25,6 +25,10 @@ public class CalendarHandler : MonoBehaviour {
 		LeanTween.scale(gameObject,Vector3.one,0.3f);
 	}
 
+	void OnDisable(){
+		dateGroup.OnChange -= ChooseDate;
+	}
+
 	DateTime currentTime;
 	public void ShowCalendar(DateTime time){
 		month.text = time.ToString("MMM");
@@ -95,9 +99,9 @@ public class CalendarHandler : MonoBehaviour {
 
 	public void ChooseDate(Toggle toggle){
 		// Toggle names must parse as their grid index. With the first in-month cell at 3, toggle
-		// "5" gives day 3.
+		// "5" gives day 3, and cells before or after the month give days of the months beside it.
 		int i = int.Parse(toggle.name);
-		DateTime time = new DateTime(currentTime.Year,currentTime.Month,i-GetFirstActiveIndex()+1,0,0,0);
+		DateTime time = new DateTime(currentTime.Year,currentTime.Month,1,0,0,0).AddDays(i-GetFirstActiveIndex());
 		if(OnDateChoosen != null){
 			OnDateChoosen(time,0);
 			// The callback is used once; the int says what was picked: 0 day, 1 month, 2 year.

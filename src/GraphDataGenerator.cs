@@ -180,26 +180,29 @@ public class GraphDataGenerator : MonoBehaviour
                 int.Parse(timeStr[0]), int.Parse(timeStr[1]), int.Parse(timeStr[2]));
 
             // Rounds up to the next 2-minute boundary so each sample lands on one of the 720 day
-            // slots. Example: 10:03:20 becomes 10:04:00, giving slot 30*10 + 4/2 = 302. A time
-            // just before midnight, such as 23:59:30, rounds to 00:00 of the next day and maps to
-            // slot 0.
+            // slots. Example: 10:03:20 becomes 10:04:00, giving slot 30*10 + 4/2 = 302. Slots
+            // count from the record's own day, so a time just before midnight, such as 23:59:30,
+            // rounds to slot 720, after the last one, and is not drawn; the day, month and year
+            // slots are those of the record's day.
+            var day = dt.Date;
             dt = RoundUp(dt, TimeSpan.FromMinutes(2));
 
             if (type == global::GenerateData.GENERATE_DATA_TYPE_DAY)
-                times.Add(30 * dt.Hour + dt.Minute / 2);
+                times.Add((int) (dt - day).TotalMinutes / 2);
             else if (type == global::GenerateData.GENERATE_DATA_TYPE_MONTH)
-                times.Add(dt.Day - 1);
-            else if (type == global::GenerateData.GENERATE_DATA_TYPE_YEAR) times.Add(dt.Month - 1);
+                times.Add(day.Day - 1);
+            else if (type == global::GenerateData.GENERATE_DATA_TYPE_YEAR) times.Add(day.Month - 1);
         }
 
 
         // The slot indices and the sorted datas list must stay in the same order, because the
         // drawing loop takes the j-th record for the j-th matching slot. Sorting both by time
-        // keeps them paired, as long as no two records share a slot.
+        // keeps them paired; records that share a slot are passed over together below.
         times = times.OrderBy(o => o).ToList();
 
         // The vertical maximum is the largest PV or load power seen. For model 3500WS1K_ISV4, PV
-        // power is current times voltage, the same product that is plotted.
+        // power is current times voltage (in tenths of a volt), the same product that is plotted,
+        // and the battery voltage graph is scaled to the largest battery voltage.
         var maxValue = 0d;
         switch (SocketManager.dataType)
         {
@@ -236,15 +239,15 @@ public class GraphDataGenerator : MonoBehaviour
                 if (graphType == GRAPH_TYPE_POWER)
                     foreach (Struct._ISV4_avg_current_status o in datas)
                     {
-                        var tempPower = o.current_status.pv1_input_current * o.current_status.pv1_input_voltage;
+                        var tempPower = o.current_status.pv1_input_current * o.current_status.pv1_input_voltage / 10f;
                         if (tempPower > maxValue)
                             maxValue = tempPower;
                         if (o.current_status.ac_output_apparent_power > maxValue)
                             maxValue = o.current_status.ac_output_apparent_power;
                     } else if (graphType == GRAPH_TYPE_ACQUY_VOLTAGE)
                     foreach (Struct._ISV4_avg_current_status o in datas)
-                        if (o.current_status.ac_output_apparent_power > maxValue)
-                            maxValue = o.current_status.ac_output_apparent_power;
+                        if (o.current_status.battery_voltage / 10f > maxValue)
+                            maxValue = o.current_status.battery_voltage / 10f;
 
                 datas = datas.OrderBy(o => ((Struct._ISV4_avg_current_status) o).date_time).ToList();
                 break;
@@ -357,9 +360,8 @@ public class GraphDataGenerator : MonoBehaviour
                 var j = 0;
                 for (var i = 0; i < TotalPoints; i++)
                 {
-                    // times.Contains(i) only says that some record fell into slot i. If two
-                    // records round into the same slot, j advances once for both, and every later
-                    // point gets the record meant for an earlier slot.
+                    // times.Contains(i) only says that some record fell into slot i. When several
+                    // records round into the same slot, the first is drawn and j passes them all.
                     if (times.Contains(i))
                     {
                         switch (SocketManager.dataType)
@@ -413,7 +415,7 @@ public class GraphDataGenerator : MonoBehaviour
                                 else if (graphType == GRAPH_TYPE_POWER)
                                 {
                                     Graph.DataSource.AddPointToCategory("Công suất PV",
-                                        listDateTime.ElementAt(i), tempData4.current_status.pv1_input_current * tempData4.current_status.pv1_input_voltage);
+                                        listDateTime.ElementAt(i), tempData4.current_status.pv1_input_current * tempData4.current_status.pv1_input_voltage / 10f);
                                     Graph.DataSource.AddPointToCategory("Tải tức thời", listDateTime.ElementAt(i),
                                         tempData4.current_status.ac_output_apparent_power);
                                 }
@@ -439,7 +441,7 @@ public class GraphDataGenerator : MonoBehaviour
 
                         // j counts the records already consumed and only advances when a slot is
                         // filled.
-                        j++;
+                        while (j < times.Count && times[j] == i) j++;
                     }
                     else
                     {
@@ -528,9 +530,9 @@ public class GraphDataGenerator : MonoBehaviour
         for (var i = 0; i < barText.Length; i++)
             if (i < TotalPoints)
             {
-                // The labels always step by whole days from startTime, even in the 12-bar yearly
-                // view. Label objects beyond TotalPoints are hidden through their parent.
-                barText[i].text = startTime.AddDays(i).ToShortDateString();
+                // Each label is its bar's date, a day or, in the 12-bar yearly view, a month. Label
+                // objects beyond TotalPoints are hidden through their parent.
+                barText[i].text = listDateTime[i].ToShortDateString();
                 barText[i].gameObject.transform.parent.gameObject.SetActive(true);
             }
             else

@@ -66,6 +66,7 @@ public class GraphHander : MonoBehaviour
 							});
 						}					
 					}catch (Exception e) {
+						Debug.Log (e.ToString ());
 						if (previousData == null || previousData.Count == 0) {
 							if (count < 3)
 								count = 0;

@@ -140,6 +140,14 @@ public class AppRuleTests
                 Assert.Equal(period.Item4 * 86400, graph.HorizontalViewSize);
                 Assert.Equal(period.Item5, generator.GetComponent<HorizontalAxis>().Format);
             }
+
+            // Model 4's battery voltage graph is scaled to its voltages, not to its load.
+            SocketManager.dataType = 4;
+            var model4 = new Struct._ISV4_avg_current_status { date_time = now.ToString("yyyy-MM-dd HH:mm:ss") };
+            model4.current_status.battery_voltage = 523;
+            model4.current_status.ac_output_apparent_power = 3000;
+            generator.GenerateData(new List<object> { model4 }, GenerateData.GENERATE_DATA_TYPE_DAY);
+            Assert.Equal(100, graph.VerticalViewSize);
         }
     }
 
@@ -169,6 +177,7 @@ public class AppRuleTests
                 GeneratePowerGenerateData.POWER_GENERATED_DATA_TYPE_ALL);
             Assert.Equal(12, generator.Bar.DataSource.Values.Count);
             Assert.Equal(700, generator.Bar.DataSource.Values[4].Value[0]);
+            Assert.Equal(new DateTime(2026, 2, 1).ToShortDateString(), generator.barText[1].text);
         }
     }
 
@@ -192,6 +201,10 @@ public class AppRuleTests
             Assert.Equal(new DateTime(2026, 4, 3), picked);
             Assert.Equal(0, kind);
             Assert.False(calendar.gameObject.activeSelf);
+            // A cell of the month before gives that month's day.
+            calendar.ShowDatePicker((date, type) => picked = date, new DateTime(2026, 4, 15));
+            app.Do("wait 0.3", "tap Dates/2");
+            Assert.Equal(new DateTime(2026, 3, 31), picked);
         }
     }
 
@@ -239,6 +252,11 @@ public class AppRuleTests
     {
         var status = new Dictionary<string, object> { { warningField, warningValue } };
         if (model == 2) status["system_information.ac_output_rating_voltage"] = 2214;
+        if (model == 4)
+        {
+            status["current_status.pv1_input_voltage"] = 3000;
+            status["current_status.pv1_input_current"] = 5;
+        }
         if (model == 5)
         {
             status["current_status.device_status"] = "00010101";
@@ -256,6 +274,7 @@ public class AppRuleTests
             }
             Assert.Equal(warningRows, lines.Count(l => l.Contains("/WARNING_STATUS/row:")));
             if (model == 2) Assert.Contains("SYSTEM_INFORMATION/4: Đầu ra danh định | 221.4 V / 0 A", app.Screen);
+            if (model == 4) Assert.Contains("CURRENT_STATUS/12: Dòng sạc PV | 1500 W", app.Screen);
         }
     }
 

@@ -35,7 +35,8 @@ public class JobTests
     static Dictionary<string, object> Analytics()
     {
         return App.Inverter(1, ("status", Status1),
-            ("history", new[] { Record(Today + " 12:00:00", 526), Record(Other.ToString("yyyy-MM-dd") + " 09:00:00", 480) }),
+            ("history", new[] { Record(Today + " 12:00:00", 526), Record(Other.ToString("yyyy-MM-dd") + " 09:00:00", 480),
+                Record(Today + " 11:00:30", 510), Record(Today + " 11:01:30", 520), Record(Today + " 23:59:30", 490) }),
             ("generated", new[] { new Dictionary<string, object> { { "date_time", Now.ToString("yyyy-MM-01 00:00:00") }, { "power", 1234 } } }));
     }
 
@@ -180,7 +181,8 @@ public class JobTests
             Assert.Contains("loading", app.Screen);
             Assert.True(app.Shows("EnergyBars: 1=1234, 2=0"), app.Screen);
             Assert.True(App.Until(() => !app.Screen.Contains("loading")));
-            Assert.True(app.Shows("VoltageGraph Điện áp acquy: " + Now.ToString("dd/MM") + " 12:00 52.6\n"), app.Screen);
+            // Two readings of one two-minute slot give its first; one in the day's last minute, none.
+            Assert.True(app.Shows("VoltageGraph Điện áp acquy: " + Now.ToString("dd/MM") + " 11:02 51, " + Now.ToString("dd/MM") + " 12:00 52.6\n"), app.Screen);
             Assert.Contains("6 " + Today, string.Join("\n", app.Requests));
             Assert.Contains("9 " + Today, string.Join("\n", app.Requests));
         }
