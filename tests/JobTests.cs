@@ -138,7 +138,7 @@ public class JobTests
                 var poll = (Timer)typeof(SocketManager).GetField("timer", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
                 int polls = app.Requests.Count(r => r == "2 "), before = records.Count;
                 poll.Change(0, 10000);
-                Thread.Sleep(50);
+                Assert.True(App.Until(() => app.Requests.Count(r => r == "2 ") > polls));
                 poll.Change(0, 10000);
                 Assert.True(App.Until(() => records.Count > before));
                 app.Do("wait 0.5");
