@@ -12,8 +12,6 @@ using Xunit;
 /// <summary>The branches and error paths the jobs rest on, through the running app.</summary>
 public class AppRuleTests
 {
-    static byte[] Bytes(object record) { return Utils.GetBytesFromStruct(record); }
-
     static T Private<T>(Type type, string field, object target = null)
     {
         return (T)type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(target);
