@@ -72,7 +72,7 @@ public class GraphHander : MonoBehaviour
 								count = 0;
 							else {
 								if (graphType == 0) {									
-									SocketManager.Instance.StartGetAnalytic (DateTime.Now, 6);
+									SocketManager.Instance.StartGetAnalytic (DateTime.Now, Define.COMMAND_GET_AVG_STATUS_HOURLY);
 								}
 							}	
 							count++;

@@ -76,7 +76,7 @@ public class LogInHandler : MonoBehaviour
             switch (code)
             {
 
-                case 100: //Login success
+                case SocketManager.LOG_IN_SUCCESS: //Login success
                     
 				Loom.QueueOnMainThread (()=> {
 					if (mRememberPassword.isOn)
@@ -87,7 +87,7 @@ public class LogInHandler : MonoBehaviour
 				});
 
                     break;
-                case 101: //Login fail
+                case SocketManager.LOG_IN_FAIL: //Login fail
 					Loom.QueueOnMainThread (() => {
 						Dialog.Instance.ShowNotificationDialog("Lỗi", "Có lỗi xảy ra. Hãy thử lại.");                        
 					});

@@ -113,23 +113,18 @@ public class SocketManager : MonoBehaviour {
 	#region Private Function
 
 	private bool ConnectSocket(string address, string port) {
-		bool result = false;
-
 		IPAddress ipAddress;
 		if (!IPAddress.TryParse(address, out ipAddress))
 		{
 			IPHostEntry ipHostEntry = Dns.GetHostEntry(address);
 			ipAddress = ipHostEntry.AddressList[0];
 		}
-		IPEndPoint ipEndPoint = new IPEndPoint(ipAddress, int.Parse(port));
 
 		client = new TcpClient(ipAddress.AddressFamily);
 		client.ReceiveBufferSize = 500000;
 		client.BeginConnect(ipAddress, int.Parse(port), new AsyncCallback(ConnectCallback), client);
 
-		result = connectDone.WaitOne(TIME_OUT, true);
-
-		return result;
+		return connectDone.WaitOne(TIME_OUT, true);
 	}
 
 	/// <summary>
@@ -155,9 +150,9 @@ public class SocketManager : MonoBehaviour {
 
             try {
 			    client.GetStream().Write(bytes, 0, bytes.Length);
-				if(bytes[0] != 3 && bytes[0] != 12)
+				if(bytes[0] != Define.COMMAND_LOG_IN && bytes[0] != Define.COMMAND_CHANGE_PASSWORD)
 					Debug.Log("Send " + Utils.GetArrayString(bytes));
-				if(bytes[0] != 5)
+				if(bytes[0] != Define.COMMAND_PING)
 					Ping();
 
 				return true;
@@ -239,7 +234,7 @@ public class SocketManager : MonoBehaviour {
 	/// </summary>
 	private void LogIn(string username, string password) {
 		Struct._message_request_header eventPacket = new Struct._message_request_header();
-		eventPacket.msg_id = 3;
+		eventPacket.msg_id = Define.COMMAND_LOG_IN;
 		eventPacket.str1 = username;
 		eventPacket.str2 = password;
 
@@ -270,8 +265,8 @@ public class SocketManager : MonoBehaviour {
 			byte[] receiveBytes = new byte[0];
 
 			switch(read.msg_id) {
-			case 3: {
-					dataType = (int) read.error_code;
+			case Define.COMMAND_LOG_IN: {
+					dataType = read.error_code;
 					 Debug.Log(dataType);
 
 					firmwareVersion = read.msg_num;
@@ -280,7 +275,7 @@ public class SocketManager : MonoBehaviour {
 
 				} break;
 
-			case 2: {
+			case Define.COMMAND_GET_LAST_STATUS: {
 					int size = 0;
 					switch(dataType) {
 					case 1:
@@ -314,7 +309,7 @@ public class SocketManager : MonoBehaviour {
 
 				} break;
 
-			case 4: {
+			case Define.COMMAND_GET_AVG_STATUS: {
 					switch(dataType) {
 					case 1:
 						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV1_current_status))];
@@ -340,9 +335,9 @@ public class SocketManager : MonoBehaviour {
 
 				} break;
 
-			case 6:
-			case 7:
-			case 8: {
+			case Define.COMMAND_GET_AVG_STATUS_HOURLY:
+			case Define.COMMAND_GET_AVG_STATUS_DAILY:
+			case Define.COMMAND_GET_AVG_STATUS_MONTHLY: {
 
 					int msgNum = read.msg_num;
 					listData = new List<object>();
@@ -426,15 +421,15 @@ public class SocketManager : MonoBehaviour {
 
 					AnalyticCallback(
 						listData, 
-						(int) read.msg_id
+						read.msg_id
 					);
 
 					hasAnalytic = true;
 
 				} break;
 
-			case 9:
-			case 10: {
+			case Define.COMMAND_GET_AVG_POWER_GENERATE_DAILY:
+			case Define.COMMAND_GET_AVG_POWER_GENERATE_MONTHLY: {
 					int msgNum = read.msg_num;
 					listPG = new List<object>();
 
@@ -461,25 +456,25 @@ public class SocketManager : MonoBehaviour {
 
 					PGCallback(
 						listPG, 
-						(int) read.msg_id
+						read.msg_id
 					);
 
 				} break;
 
-			case 11: 
-			case 12: {
+			case Define.COMMAND_SETTING: 
+			case Define.COMMAND_CHANGE_PASSWORD: {
 
-					if(CommandCallback != null) { CommandCallback(true, (int) read.error_code); }
+					if(CommandCallback != null) { CommandCallback(true, read.error_code); }
 
 				} break;
 
-			case 13: {
+			case Define.COMMAND_DAY_PEAK: {
 
 					receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV5_day_peak))];
 					Utils.ReadAll(client.GetStream(), receiveBytes);
-					System.Runtime.InteropServices.GCHandle dayPeakhandle = System.Runtime.InteropServices.GCHandle.Alloc(receiveBytes, 
-						System.Runtime.InteropServices.GCHandleType.Pinned);
-					Struct._ISV5_day_peak dayPeak = (Struct._ISV5_day_peak) System.Runtime.InteropServices.Marshal.PtrToStructure(dayPeakhandle.AddrOfPinnedObject(), 
+					GCHandle dayPeakhandle = GCHandle.Alloc(receiveBytes, 
+						GCHandleType.Pinned);
+					Struct._ISV5_day_peak dayPeak = (Struct._ISV5_day_peak) Marshal.PtrToStructure(dayPeakhandle.AddrOfPinnedObject(), 
 						typeof(Struct._ISV5_day_peak));
 					dayPeakhandle.Free();
 
@@ -490,27 +485,27 @@ public class SocketManager : MonoBehaviour {
 		}
 		else {
 			switch(read.msg_id) {
-			case 3: {
+			case Define.COMMAND_LOG_IN: {
 					 
-					if(SocketCallback != null) { SocketCallback((int) read.error_code); }
+					if(SocketCallback != null) { SocketCallback(read.error_code); }
 					Release();
 
 				} break;
 
-			case 2: {
+			case Define.COMMAND_GET_LAST_STATUS: {
 
-					if(ErrorCallback != null) { ErrorCallback(true, (int) read.error_code); }
-
-				} break;
-
-			case 4: {
+					if(ErrorCallback != null) { ErrorCallback(true, read.error_code); }
 
 				} break;
 
-			case 11:
-			case 12: {
+			case Define.COMMAND_GET_AVG_STATUS: {
 
-					if(CommandCallback != null) { CommandCallback(false, (int) read.error_code); }
+				} break;
+
+			case Define.COMMAND_SETTING:
+			case Define.COMMAND_CHANGE_PASSWORD: {
+
+					if(CommandCallback != null) { CommandCallback(false, read.error_code); }
 
 				} break;
 			};
@@ -520,12 +515,12 @@ public class SocketManager : MonoBehaviour {
 	private void OnParseGeneraStatus(byte[] packet, bool isGeneral) {
 		Debug.Log("Response " + Utils.GetArrayString(packet));
 
-		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
-			System.Runtime.InteropServices.GCHandleType.Pinned);
+		GCHandle handle = GCHandle.Alloc(packet, 
+			GCHandleType.Pinned);
 
 		switch(dataType) {
 		case 1: {
-				Struct._ISV1_data data = (Struct._ISV1_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV1_data data = (Struct._ISV1_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
@@ -533,7 +528,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 2:
 		case 3: {
-				Struct._ISV2_data data = (Struct._ISV2_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV2_data data = (Struct._ISV2_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
@@ -541,7 +536,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 4: {
 
-				Struct._ISV4_data data = (Struct._ISV4_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV4_data data = (Struct._ISV4_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV4_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
@@ -549,7 +544,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 5: {
 
-				Struct._ISV5_data data = (Struct._ISV5_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV5_data data = (Struct._ISV5_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
@@ -561,12 +556,12 @@ public class SocketManager : MonoBehaviour {
 	}
 
 	private void OnParseAnalyticData(byte[] packet) {
-		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
-			System.Runtime.InteropServices.GCHandleType.Pinned);
+		GCHandle handle = GCHandle.Alloc(packet, 
+			GCHandleType.Pinned);
 
 		switch(dataType) {
 		case 1: {
-				Struct._ISV1_avg_current_status data = (Struct._ISV1_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV1_avg_current_status data = (Struct._ISV1_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_avg_current_status));
 
 				listData.Add(data);
@@ -574,7 +569,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 2:
 		case 3: {
-				Struct._ISV2_avg_current_status data = (Struct._ISV2_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV2_avg_current_status data = (Struct._ISV2_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_avg_current_status));
 
 				listData.Add(data);
@@ -582,7 +577,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 4: {
 
-				Struct._ISV4_avg_current_status data = (Struct._ISV4_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV4_avg_current_status data = (Struct._ISV4_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV4_avg_current_status));
 
 				listData.Add(data);
@@ -590,7 +585,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 5: {
 
-				Struct._ISV5_avg_current_status data = (Struct._ISV5_avg_current_status) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV5_avg_current_status data = (Struct._ISV5_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_avg_current_status));
 
 				listData.Add(data);
@@ -602,12 +597,12 @@ public class SocketManager : MonoBehaviour {
 	}
 
 	private void OnParsetPG(byte[] packet) {
-		System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(packet, 
-			System.Runtime.InteropServices.GCHandleType.Pinned);
+		GCHandle handle = GCHandle.Alloc(packet, 
+			GCHandleType.Pinned);
 
 		switch(dataType) {
 		case 1: {
-				Struct._ISV1_pg_data data = (Struct._ISV1_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV1_pg_data data = (Struct._ISV1_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_pg_data));
 
 				listPG.Add(data);
@@ -615,7 +610,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 2:
 		case 3: {
-				Struct._ISV2_pg_data data = (Struct._ISV2_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV2_pg_data data = (Struct._ISV2_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_pg_data));
 
 				listPG.Add(data);
@@ -626,7 +621,7 @@ public class SocketManager : MonoBehaviour {
 			} break;
 		case 5: {
 
-				Struct._ISV5_pg_data data = (Struct._ISV5_pg_data) System.Runtime.InteropServices.Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
+				Struct._ISV5_pg_data data = (Struct._ISV5_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_pg_data));
 
 				listPG.Add(data);
@@ -666,7 +661,7 @@ public class SocketManager : MonoBehaviour {
 		pingTimer = new System.Threading.Timer((obj) => {
 			Loom.RunAsync(() => {
 				Struct._message_request_header requestPacket = new Struct._message_request_header();
-				requestPacket.msg_id = 5;
+				requestPacket.msg_id = Define.COMMAND_PING;
 				lock(exchangeLock)
 				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 					ReceiveResponse();
@@ -708,7 +703,7 @@ public class SocketManager : MonoBehaviour {
 
 			activeThread = new Thread(() => {
 				Struct._message_request_header requestPacket = new Struct._message_request_header();
-				requestPacket.msg_id = 2;
+				requestPacket.msg_id = Define.COMMAND_GET_LAST_STATUS;
 				lock(exchangeLock)
 				if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 					 Debug.Log("Send");
@@ -757,7 +752,7 @@ public class SocketManager : MonoBehaviour {
 
 		activeThread = new Thread(() => {
 			while(!canChangeTab) {
-				System.Threading.Thread.Sleep(10);
+				Thread.Sleep(10);
 			}
 
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
@@ -817,7 +812,7 @@ public class SocketManager : MonoBehaviour {
 
 		activeThread = new Thread(() => {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
-			requestPacket.msg_id = 11;
+			requestPacket.msg_id = Define.COMMAND_SETTING;
 			requestPacket.str1 = command;
 			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
@@ -833,7 +828,7 @@ public class SocketManager : MonoBehaviour {
 		
 		activeThread = new Thread(() => {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
-			requestPacket.msg_id = 12;
+			requestPacket.msg_id = Define.COMMAND_CHANGE_PASSWORD;
 			requestPacket.str1 = newPassword;
 			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
@@ -849,7 +844,7 @@ public class SocketManager : MonoBehaviour {
 		
 		activeThread = new Thread(() => {
 			Struct._message_request_header requestPacket = new Struct._message_request_header();
-			requestPacket.msg_id = 13;
+			requestPacket.msg_id = Define.COMMAND_DAY_PEAK;
 			lock(exchangeLock)
 			if(SendCommand(Utils.GetBytesFromStruct(requestPacket))) {
 				ReceiveResponse();

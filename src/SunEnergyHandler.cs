@@ -193,7 +193,7 @@ public class SunEnergyHandler : MonoBehaviour {
     /// <summary>
     /// Sent with every analytics request. OnChangeAnalyticType sets it from a toggle's name.
     /// </summary>
-    [HideInInspector] public int type = 6;
+    [HideInInspector] public int type = Define.COMMAND_GET_AVG_STATUS_HOURLY;
     [HideInInspector] public bool continuous = true;
 
     private void OnError(bool isError, int error)
@@ -230,7 +230,7 @@ public class SunEnergyHandler : MonoBehaviour {
         {
             Loom.RunAsync(() =>
             {
-                SocketManager.Instance.StartGetPG(dateTime, 9);
+                SocketManager.Instance.StartGetPG(dateTime, Define.COMMAND_GET_AVG_POWER_GENERATE_DAILY);
             });
         }
     }

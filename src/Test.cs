@@ -49,7 +49,7 @@ public class Test : MonoBehaviour
             Stream networkStream = clientSocket.GetStream();
             Console.WriteLine("Connected to inverter gateway Server.");
 
-            request_header.msg_id = 3;
+            request_header.msg_id = Define.COMMAND_LOG_IN;
             request_header.str1 = "admin";
             request_header.str2 = "<PASSWORD>";
 
@@ -67,7 +67,7 @@ public class Test : MonoBehaviour
                 // connection.
                 if (return_header.msg_status == 17) {
                     for (int i = 0; i < 1000; i++) {
-                        request_header.msg_id = 6;
+                        request_header.msg_id = Define.COMMAND_GET_AVG_STATUS_HOURLY;
 
                         req_bytes = dataStruct.MsgReqHeaderGetBytes(request_header);
                         networkStream.Write(req_bytes, 0, req_size);
