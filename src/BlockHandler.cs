@@ -44,7 +44,7 @@ public class BlockHandler : MonoBehaviour
         values = gameObject.GetComponentsInChildren<RowCallback>();
         switch (SocketManager.dataType)
         {
-            case 1:
+            case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                 {
                     // When isApple is set for type 1, the block is filled from built-in sample
                     // values rather than waiting for the device. Only the sections filled here can
@@ -94,16 +94,16 @@ public class BlockHandler : MonoBehaviour
                     }
                     break;
                 }
-            case 2:
-            case 3:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV2:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV3:
                 {
                     break;
                 }
-            case 4:
+            case SocketManager.SOLAR_TYPE_3500WS1K_ISV4:
                 {
                     break;
                 }
-            case 5:
+            case SocketManager.SOLAR_TYPE_8000WS1K_ISV5:
                 {
                     break;
                 }
@@ -123,7 +123,7 @@ public class BlockHandler : MonoBehaviour
     {
         SocketManager.GeneralStatusCallback += OnGetGeneralData;
         SocketManager.ErrorCallback += OnError;
-        if (SocketManager.dataType == 5 && type == TYPE_CURRENT_STATUS)
+        if (SocketManager.dataType == SocketManager.SOLAR_TYPE_8000WS1K_ISV5 && type == TYPE_CURRENT_STATUS)
         {
             SocketManager.DayPeakCallback += OnDayPeak;
         }
@@ -133,7 +133,7 @@ public class BlockHandler : MonoBehaviour
     {
         SocketManager.GeneralStatusCallback -= OnGetGeneralData;
         SocketManager.ErrorCallback -= OnError;
-        if (SocketManager.dataType == 5 && type == TYPE_CURRENT_STATUS)
+        if (SocketManager.dataType == SocketManager.SOLAR_TYPE_8000WS1K_ISV5 && type == TYPE_CURRENT_STATUS)
         {
             SocketManager.DayPeakCallback -= OnDayPeak;
         }
@@ -166,23 +166,23 @@ public class BlockHandler : MonoBehaviour
         }
         switch (SocketManager.dataType)
         {
-            case 1:
+            case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                 {
                     HandleISV1(response);
                     break;
                 }
-            case 2:
-            case 3:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV2:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV3:
                 {
                     HandleISV23(response);
                     break;
                 }
-            case 4:
+            case SocketManager.SOLAR_TYPE_3500WS1K_ISV4:
                 {
                     HandleISV4(response);
                     break;
                 }
-            case 5:
+            case SocketManager.SOLAR_TYPE_8000WS1K_ISV5:
                 {
                     HandleISV5(response);
                     break;
@@ -605,7 +605,7 @@ public class BlockHandler : MonoBehaviour
                         var system_information = status.system_information;
                         // One struct serves both models, and dataType selects the device name: 2
                         // is the 5 kW model and 3 is the Super 4 kW model.
-                        values[0].SetRow("Tên thiết bị", SocketManager.dataType == 2 ? "InfiniSolar 5 kW" : "InfiniSolar Super 4 kW");
+                        values[0].SetRow("Tên thiết bị", SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "InfiniSolar 5 kW" : "InfiniSolar Super 4 kW");
                         values[1].SetRow("Serial Number", system_information.serial);
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Phiên bản CPU phụ", system_information.secondary_cpu_version);
@@ -883,7 +883,7 @@ public class BlockHandler : MonoBehaviour
                         values[4].SetRow("Điện áp ra/ Tần số đầu ra", current_status.ac_output_voltage / 10f + " V / " + (current_status.ac_output_freq / 100f).ToString("F1") + " Hz");
                         values[5].SetRow("Tải tiêu thụ", (current_status.ac_output_apparent_power / 1000f).ToString("F3") + " kVA / " + (current_status.ac_output_active_power / 1000f).ToString("F3") + " kW");
                         values[6].SetRow("Phần trăm tải", current_status.output_load_percent + " %");
-                        values[7].SetRow(SocketManager.dataType == 2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_power / 1000f + " kW");
+                        values[7].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_power / 1000f + " kW");
                         values[8].SetRow("Điện áp/ Công suất PV2", current_status.pv2_input_voltage / 10f + " V/ " + (float)current_status.pv2_input_power / 1000f + " kW");
                         values[9].SetRow("Điện áp acquy", current_status.battery_voltage / 10f + " V");
                         values[TYPE_EXTRA_PARAMS].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
@@ -905,12 +905,12 @@ public class BlockHandler : MonoBehaviour
                         }
 
                         values[14].SetRow("Nhiệt độ bên trong bộ inverter", current_status.inner_temperature + " °C");
-                        values[15].SetRow(SocketManager.dataType == 2 ? "PV1 cực đại" : "PV cực đại", (float)status.day_peak.day_peak_pv1 / 1000f + " kW / " + status.day_peak.datetime_pv1);
+                        values[15].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "PV1 cực đại" : "PV cực đại", (float)status.day_peak.day_peak_pv1 / 1000f + " kW / " + status.day_peak.datetime_pv1);
                         values[16].SetRow("PV2 cực đại", (float)status.day_peak.day_peak_pv2 / 1000f + " kW / " + status.day_peak.datetime_pv2);
 
                         // Type 3 has a single PV input, so the PV2 reading row and the PV2 peak
                         // row are hidden.
-                        if (SocketManager.dataType == 3)
+                        if (SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV3)
                         {
                             values[8].gameObject.SetActive(false);
                             values[16].gameObject.SetActive(false);
@@ -1670,7 +1670,7 @@ public class BlockHandler : MonoBehaviour
         float s = 0, s2 = 0, s3 = 0, s4 = 0, a1 = 0, a2 = 0;
         switch (SocketManager.dataType)
         {
-            case 1:
+            case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                 {
                     v1 = ((Struct._ISV1_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
                     f1 = ((Struct._ISV1_current_status)current_status).grid_freq / 10f + op_volt;
@@ -1727,8 +1727,8 @@ public class BlockHandler : MonoBehaviour
                     values[7].SetRow("Điện áp/ Công suất PV", s + " V / " + s2 + " kW");
                     break;
                 }
-            case 2:
-            case 3:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV2:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV3:
                 {
                     v1 = ((Struct._ISV2_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
                     // Types 2 and 3 report frequency in hundredths of a hertz, so 5000 becomes
@@ -1825,19 +1825,19 @@ public class BlockHandler : MonoBehaviour
                     values[3].SetRow("Điện áp/ Tần số lưới", v1 + " V / " + f1.ToString("F1") + " Hz");
                     values[4].SetRow("Điện áp ra/ Tần số đầu ra", v2 + " V / " + f2.ToString("F1") + " Hz");
                     values[5].SetRow("Tải tiêu thụ", v3.ToString("F3") + " kVA / " + f3.ToString("F3") + " kW");
-                    values[7].SetRow(SocketManager.dataType == 2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", s + " V / " + s2 + " kW");
+                    values[7].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", s + " V / " + s2 + " kW");
                     values[8].SetRow("Điện áp / Công suất PV2", s3 + " V / " + s4 + " kW");
-                    if (SocketManager.dataType == 3)
+                    if (SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV3)
                     {
                         values[8].gameObject.SetActive(false);
                     }
                     break;
                 }
-            case 4:
+            case SocketManager.SOLAR_TYPE_3500WS1K_ISV4:
                 {
                     break;
                 }
-            case 5:
+            case SocketManager.SOLAR_TYPE_8000WS1K_ISV5:
                 {
                     break;
                 }

@@ -25,7 +25,7 @@ public class GraphHander : MonoBehaviour
 		}
 		else if (graphType == 2) {
 			graphDate.text = DateTime.Now.ToString ("MM/yyyy");
-			if (SocketManager.dataType == 4) {
+			if (SocketManager.dataType == SocketManager.SOLAR_TYPE_3500WS1K_ISV4) {
 				gameObject.SetActive (false);
 			}
 		}
@@ -58,7 +58,7 @@ public class GraphHander : MonoBehaviour
 					try{
 						graphGen.GenerateData (datas, id);	
 						previousData = datas;
-						if (!sunHandler.continuous || SocketManager.dataType == 4) // If is not updating continuously, we can shut it down the timeout. Dont want loading to hang around for 5min
+						if (!sunHandler.continuous || SocketManager.dataType == SocketManager.SOLAR_TYPE_3500WS1K_ISV4) // If is not updating continuously, we can shut it down the timeout. Dont want loading to hang around for 5min
 						{						
 							TimeOutManager.GetInstance().StopTimeOut ();//Kill the thread
 							Loom.QueueOnMainThread(()=> {

@@ -138,7 +138,7 @@ public class LogInHandler : MonoBehaviour
     {
         if (mUserName.text.Equals("apple_user") && mPassword.text.Equals("apple_user"))
         {
-            SocketManager.dataType = 1;
+            SocketManager.dataType = SocketManager.SOLAR_TYPE_5000WS_ISV1;
             SocketManager.isApple = true;
             return true;
         }

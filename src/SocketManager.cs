@@ -278,17 +278,17 @@ public class SocketManager : MonoBehaviour {
 			case Define.COMMAND_GET_LAST_STATUS: {
 					int size = 0;
 					switch(dataType) {
-					case 1:
+					case SOLAR_TYPE_5000WS_ISV1:
 						size = Marshal.SizeOf(typeof(Struct._ISV1_data));
 						break;
-					case 2:
-					case 3:
+					case SOLAR_TYPE_12000TL_ISV2:
+					case SOLAR_TYPE_12000TL_ISV3:
 						size = Marshal.SizeOf(typeof(Struct._ISV2_data));
 						break;
-					case 4:
+					case SOLAR_TYPE_3500WS1K_ISV4:
 						size = Marshal.SizeOf(typeof(Struct._ISV4_data));
 						break;
-					case 5:
+					case SOLAR_TYPE_8000WS1K_ISV5:
 						size = Marshal.SizeOf(typeof(Struct._ISV5_data));
 						break;
 					}
@@ -301,7 +301,7 @@ public class SocketManager : MonoBehaviour {
 						client.GetStream().Read(new byte[client.Available], 0, client.Available);
 					}
 
-					if(dataType == 5) {
+					if(dataType == SOLAR_TYPE_8000WS1K_ISV5) {
 						GetDayPeak();
 					}
 
@@ -311,17 +311,17 @@ public class SocketManager : MonoBehaviour {
 
 			case Define.COMMAND_GET_AVG_STATUS: {
 					switch(dataType) {
-					case 1:
+					case SOLAR_TYPE_5000WS_ISV1:
 						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV1_current_status))];
 						break;
-					case 2:
-					case 3:
+					case SOLAR_TYPE_12000TL_ISV2:
+					case SOLAR_TYPE_12000TL_ISV3:
 						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV2_current_status))];
 						break;
-					case 4:
+					case SOLAR_TYPE_3500WS1K_ISV4:
 						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV4_current_status))];
 						break;
-					case 5:
+					case SOLAR_TYPE_8000WS1K_ISV5:
 						receiveBytes = new byte[Marshal.SizeOf(typeof(Struct._ISV5_current_status))];
 						break;
 					}
@@ -345,17 +345,17 @@ public class SocketManager : MonoBehaviour {
 					int structSize = 0;
 
 					switch(dataType) {
-					case 1:
+					case SOLAR_TYPE_5000WS_ISV1:
 						structSize = Marshal.SizeOf(typeof(Struct._ISV1_avg_current_status));
 						break;
-					case 2:
-					case 3:
+					case SOLAR_TYPE_12000TL_ISV2:
+					case SOLAR_TYPE_12000TL_ISV3:
 						structSize = Marshal.SizeOf(typeof(Struct._ISV2_avg_current_status));
 						break;
-					case 4:
+					case SOLAR_TYPE_3500WS1K_ISV4:
 						structSize = Marshal.SizeOf(typeof(Struct._ISV4_avg_current_status));
 						break;
-					case 5:
+					case SOLAR_TYPE_8000WS1K_ISV5:
 						structSize = Marshal.SizeOf(typeof(Struct._ISV5_avg_current_status));
 						break;
 					}
@@ -435,17 +435,17 @@ public class SocketManager : MonoBehaviour {
 
 					for(int i = 0; i < msgNum; i++) {
 						switch(dataType) {
-						case 1: {
+						case SOLAR_TYPE_5000WS_ISV1: {
 								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV1_pg_data))];
 							} break;
-						case 2:
-						case 3: {
+						case SOLAR_TYPE_12000TL_ISV2:
+						case SOLAR_TYPE_12000TL_ISV3: {
 								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV2_pg_data))];
 							} break;
-						case 4: {
+						case SOLAR_TYPE_3500WS1K_ISV4: {
 
 							} break;
-						case 5: {
+						case SOLAR_TYPE_8000WS1K_ISV5: {
 								receiveBytes = new byte [Marshal.SizeOf(typeof(Struct._ISV5_pg_data))];
 							} break;
 						}
@@ -519,22 +519,22 @@ public class SocketManager : MonoBehaviour {
 			GCHandleType.Pinned);
 
 		switch(dataType) {
-		case 1: {
+		case SOLAR_TYPE_5000WS_ISV1: {
 				Struct._ISV1_data data = (Struct._ISV1_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
 
 			} break;
-		case 2:
-		case 3: {
+		case SOLAR_TYPE_12000TL_ISV2:
+		case SOLAR_TYPE_12000TL_ISV3: {
 				Struct._ISV2_data data = (Struct._ISV2_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_data));
 
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
 
 			} break;
-		case 4: {
+		case SOLAR_TYPE_3500WS1K_ISV4: {
 
 				Struct._ISV4_data data = (Struct._ISV4_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV4_data));
@@ -542,7 +542,7 @@ public class SocketManager : MonoBehaviour {
 				if(isGeneral && GeneralStatusCallback != null) { GeneralStatusCallback(data); }
 
 			} break;
-		case 5: {
+		case SOLAR_TYPE_8000WS1K_ISV5: {
 
 				Struct._ISV5_data data = (Struct._ISV5_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_data));
@@ -560,22 +560,22 @@ public class SocketManager : MonoBehaviour {
 			GCHandleType.Pinned);
 
 		switch(dataType) {
-		case 1: {
+		case SOLAR_TYPE_5000WS_ISV1: {
 				Struct._ISV1_avg_current_status data = (Struct._ISV1_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_avg_current_status));
 
 				listData.Add(data);
 
 			} break;
-		case 2:
-		case 3: {
+		case SOLAR_TYPE_12000TL_ISV2:
+		case SOLAR_TYPE_12000TL_ISV3: {
 				Struct._ISV2_avg_current_status data = (Struct._ISV2_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_avg_current_status));
 
 				listData.Add(data);
 
 			} break;
-		case 4: {
+		case SOLAR_TYPE_3500WS1K_ISV4: {
 
 				Struct._ISV4_avg_current_status data = (Struct._ISV4_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV4_avg_current_status));
@@ -583,7 +583,7 @@ public class SocketManager : MonoBehaviour {
 				listData.Add(data);
 
 			} break;
-		case 5: {
+		case SOLAR_TYPE_8000WS1K_ISV5: {
 
 				Struct._ISV5_avg_current_status data = (Struct._ISV5_avg_current_status) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_avg_current_status));
@@ -601,25 +601,25 @@ public class SocketManager : MonoBehaviour {
 			GCHandleType.Pinned);
 
 		switch(dataType) {
-		case 1: {
+		case SOLAR_TYPE_5000WS_ISV1: {
 				Struct._ISV1_pg_data data = (Struct._ISV1_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV1_pg_data));
 
 				listPG.Add(data);
 
 			} break;
-		case 2:
-		case 3: {
+		case SOLAR_TYPE_12000TL_ISV2:
+		case SOLAR_TYPE_12000TL_ISV3: {
 				Struct._ISV2_pg_data data = (Struct._ISV2_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV2_pg_data));
 
 				listPG.Add(data);
 
 			} break;
-		case 4: {
+		case SOLAR_TYPE_3500WS1K_ISV4: {
 
 			} break;
-		case 5: {
+		case SOLAR_TYPE_8000WS1K_ISV5: {
 
 				Struct._ISV5_pg_data data = (Struct._ISV5_pg_data) Marshal.PtrToStructure(handle.AddrOfPinnedObject(), 
 					typeof(Struct._ISV5_pg_data));

@@ -15,7 +15,7 @@ public class StatusHandler : MonoBehaviour
         // show.
         switch (SocketManager.dataType)
         {
-            case 1:
+            case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                 titles[0].SetActive(true);
                 childHolders[0].SetActive(true);
 
@@ -36,8 +36,8 @@ public class StatusHandler : MonoBehaviour
                 break;
 
             // Types 2 and 3 share one layout.
-            case 2:
-            case 3:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV2:
+            case SocketManager.SOLAR_TYPE_12000TL_ISV3:
                 titles[0].SetActive(true);
                 childHolders[0].SetActive(true);
 
@@ -62,7 +62,7 @@ public class StatusHandler : MonoBehaviour
                 break;
 
             // This is type 1's set without index 1.
-            case 4:
+            case SocketManager.SOLAR_TYPE_3500WS1K_ISV4:
                 titles[0].SetActive(true);
                 childHolders[0].SetActive(true);
 
@@ -80,7 +80,7 @@ public class StatusHandler : MonoBehaviour
                 childHolders[8].SetActive(true);
                 break;
 
-            case 5:
+            case SocketManager.SOLAR_TYPE_8000WS1K_ISV5:
             titles[0].SetActive(true);
             childHolders[0].SetActive(true);
 

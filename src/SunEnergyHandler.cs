@@ -226,7 +226,7 @@ public class SunEnergyHandler : MonoBehaviour {
     {
         DateTime dateTime = DateTime.Now;
         // A PG request follows unless continuous is off or SocketManager.dataType is 4.
-        if (continuous && SocketManager.dataType != 4)
+        if (continuous && SocketManager.dataType != SocketManager.SOLAR_TYPE_3500WS1K_ISV4)
         {
             Loom.RunAsync(() =>
             {
