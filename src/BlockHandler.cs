@@ -29,9 +29,6 @@ public class BlockHandler : MonoBehaviour
     private RectTransform rectTransform;
     private System.Object current_status;
 
-    private static Dictionary<string, int> hk;
-    private static Dictionary<string, int> hl;
-
     private Color gray;
 
     /// <summary>
@@ -212,9 +209,9 @@ public class BlockHandler : MonoBehaviour
                         values[2].SetRow("Phiên bản firmware",
                             system_information.main_cpu_version + "/" + system_information.slave1_cpu_version + "/" + system_information.slave2_cpu_version);
                         values[3].SetRow("Đầu vào danh định",
-                            (float)(system_information.ac_input_rating_voltage / 10f) + " V / "
-                            + (float)(system_information.ac_input_rating_current / 10f) + " A");
-                        values[4].SetRow("Điện áp acquy danh định", (float)system_information.battery_rating_voltage / 10f + " V");
+                            system_information.ac_input_rating_voltage / 10f + " V / "
+                            + system_information.ac_input_rating_current / 10f + " A");
+                        values[4].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
                         values[5].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i=6; i< values.Length; i++)
                         {
@@ -459,27 +456,25 @@ public class BlockHandler : MonoBehaviour
                         values[7].SetRow("Điện áp/ Công suất PV", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_power / 1000f + " kW");
                         values[8].SetRow("Điện áp acquy", current_status.battery_voltage / 10f + " V");
                         values[9].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
-                        // TYPE_EXTRA_PARAMS, TYPE_UTILITIES and TYPE_FUNCTION_STATUS are used here
-                        // only as the row indices 10, 11 and 12, not as section types.
-                        values[TYPE_EXTRA_PARAMS].SetRow("Dòng xả acquy", current_status.battery_discharge_current + " A");
-                        values[TYPE_UTILITIES].SetRow("Dòng sạc acquy", current_status.battery_charging_current + " A");
+                        values[10].SetRow("Dòng xả acquy", current_status.battery_discharge_current + " A");
+                        values[11].SetRow("Dòng sạc acquy", current_status.battery_charging_current + " A");
                         switch (current_status.battery_power_direction)
                         {
                             case 0:
-                                values[TYPE_FUNCTION_STATUS].SetRow("Trạng thái acquy", "Không");
+                                values[12].SetRow("Trạng thái acquy", "Không");
                                 break;
                             case 1:
-                                values[TYPE_FUNCTION_STATUS].SetRow("Trạng thái acquy", "Sạc");
+                                values[12].SetRow("Trạng thái acquy", "Sạc");
                                 break;
                             case 2:
-                                values[TYPE_FUNCTION_STATUS].SetRow("Trạng thái acquy", "Xả");
+                                values[12].SetRow("Trạng thái acquy", "Xả");
                                 break;
                         }
 
                         values[13].SetRow("Nhiệt độ tản nhiệt", current_status.inverter_heatsink_temperature + " °C");
                         // When the type 1 sample data is used, day_peak is never assigned, so this
                         // shows its default values.
-                        values[14].SetRow("PV cực đại", (float)status.day_peak.day_peak / 1000f + " kW / " + status.day_peak.datetime);
+                        values[14].SetRow("PV cực đại", status.day_peak.day_peak / 1000f + " kW / " + status.day_peak.datetime);
 
                         // Rows 15 and later belong to other models and are hidden for this one.
                         for (int i = 15; i < values.Length; i++)
@@ -521,40 +516,40 @@ public class BlockHandler : MonoBehaviour
                         switch (setting_params.output_source_priority)
                         {
                             case 0:
-                                values[TYPE_EXTRA_PARAMS].SetRow("Thứ tự ưu tiên cấp tải", "Mặt trời-Lưới điện-Acquy");
-                                values[TYPE_EXTRA_PARAMS].SetSize();
+                                values[10].SetRow("Thứ tự ưu tiên cấp tải", "Mặt trời-Lưới điện-Acquy");
+                                values[10].SetSize();
                                 break;
                             case 1:
-                                values[TYPE_EXTRA_PARAMS].SetRow("Thứ tự ưu tiên cấp tải", "Mặt trời-Acquy-Lưới điện");
-                                values[TYPE_EXTRA_PARAMS].SetSize();
+                                values[10].SetRow("Thứ tự ưu tiên cấp tải", "Mặt trời-Acquy-Lưới điện");
+                                values[10].SetSize();
                                 break;
                         }
 
                         switch (setting_params.charger_source_priority)
                         {
                             case 0:
-                                values[TYPE_UTILITIES].SetRow("Thứ tự ưu tiên sạc acquy", "Mặt trời trước");
-                                values[TYPE_UTILITIES].SetSize();
+                                values[11].SetRow("Thứ tự ưu tiên sạc acquy", "Mặt trời trước");
+                                values[11].SetSize();
                                 break;
                             case 1:
-                                values[TYPE_UTILITIES].SetRow("Thứ tự ưu tiên sạc acquy", "Mặt trời và Lưới điện");
-                                values[TYPE_UTILITIES].SetSize();
+                                values[11].SetRow("Thứ tự ưu tiên sạc acquy", "Mặt trời và Lưới điện");
+                                values[11].SetSize();
                                 break;
                             case 2:
-                                values[TYPE_UTILITIES].SetRow("Thứ tự ưu tiên sạc acquy", "Chỉ năng lượng mặt trời");
-                                values[TYPE_UTILITIES].SetSize();
+                                values[11].SetRow("Thứ tự ưu tiên sạc acquy", "Chỉ năng lượng mặt trời");
+                                values[11].SetSize();
                                 break;
                         }
 
                         switch (setting_params.solar_power_priority)
                         {
                             case 0:
-                                values[TYPE_FUNCTION_STATUS].SetRow("Thứ tự ưu tiên NLMT", "Acquy-Tải-Lưới điện");
-                                values[TYPE_FUNCTION_STATUS].SetSize();
+                                values[12].SetRow("Thứ tự ưu tiên NLMT", "Acquy-Tải-Lưới điện");
+                                values[12].SetSize();
                                 break;
                             case 1:
-                                values[TYPE_FUNCTION_STATUS].SetRow("Thứ tự ưu tiên NLMT", "Tải-Acquy-Lưới điện");
-                                values[TYPE_FUNCTION_STATUS].SetSize();
+                                values[12].SetRow("Thứ tự ưu tiên NLMT", "Tải-Acquy-Lưới điện");
+                                values[12].SetSize();
                                 break;
                         }
 
@@ -610,8 +605,8 @@ public class BlockHandler : MonoBehaviour
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Phiên bản CPU phụ", system_information.secondary_cpu_version);
                         values[4].SetRow("Đầu ra danh định",
-                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10f) + " A");
+                            system_information.ac_output_rating_voltage / 10f + " V / "
+                            + system_information.ac_output_rating_current / 10f + " A");
                         values[5].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
                         values[6].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i = 7; i < values.Length; i++)
@@ -884,13 +879,13 @@ public class BlockHandler : MonoBehaviour
                         values[5].SetRow("Tải tiêu thụ", (current_status.ac_output_apparent_power / 1000f).ToString("F3") + " kVA / " + (current_status.ac_output_active_power / 1000f).ToString("F3") + " kW");
                         values[6].SetRow("Phần trăm tải", current_status.output_load_percent + " %");
                         values[7].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_power / 1000f + " kW");
-                        values[8].SetRow("Điện áp/ Công suất PV2", current_status.pv2_input_voltage / 10f + " V/ " + (float)current_status.pv2_input_power / 1000f + " kW");
+                        values[8].SetRow("Điện áp/ Công suất PV2", current_status.pv2_input_voltage / 10f + " V/ " + current_status.pv2_input_power / 1000f + " kW");
                         values[9].SetRow("Điện áp acquy", current_status.battery_voltage / 10f + " V");
-                        values[TYPE_EXTRA_PARAMS].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
+                        values[10].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
                         // Battery currents for types 2 and 3 come in tenths of an amp, unlike type
                         // 1.
-                        values[TYPE_UTILITIES].SetRow("Dòng xả acquy", current_status.battery_discharge_current / 10f + " A");
-                        values[TYPE_FUNCTION_STATUS].SetRow("Dòng sạc acquy", current_status.battery_charging_current / 10f + " A");
+                        values[11].SetRow("Dòng xả acquy", current_status.battery_discharge_current / 10f + " A");
+                        values[12].SetRow("Dòng sạc acquy", current_status.battery_charging_current / 10f + " A");
                         switch (current_status.battery_power_direction)
                         {
                             case 0:
@@ -905,8 +900,8 @@ public class BlockHandler : MonoBehaviour
                         }
 
                         values[14].SetRow("Nhiệt độ bên trong bộ inverter", current_status.inner_temperature + " °C");
-                        values[15].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "PV1 cực đại" : "PV cực đại", (float)status.day_peak.day_peak_pv1 / 1000f + " kW / " + status.day_peak.datetime_pv1);
-                        values[16].SetRow("PV2 cực đại", (float)status.day_peak.day_peak_pv2 / 1000f + " kW / " + status.day_peak.datetime_pv2);
+                        values[15].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "PV1 cực đại" : "PV cực đại", status.day_peak.day_peak_pv1 / 1000f + " kW / " + status.day_peak.datetime_pv1);
+                        values[16].SetRow("PV2 cực đại", status.day_peak.day_peak_pv2 / 1000f + " kW / " + status.day_peak.datetime_pv2);
 
                         // Type 3 has a single PV input, so the PV2 reading row and the PV2 peak
                         // row are hidden.
@@ -985,11 +980,11 @@ public class BlockHandler : MonoBehaviour
                         values[8].gameObject.SetActive(false);
                         values[9].SetRow("Ngưỡng điện áp bắt đầu sạc ắc quy từ điện lưới", battery_settings.ac_charger_keep_battery_voltage / 10f + " V");
                         values[9].SetSize();
-                        values[TYPE_EXTRA_PARAMS].SetRow("Dòng điện sạc acquy lớn nhất", battery_settings.battery_maximum_charge_current / 10f + " A");
-                        values[TYPE_UTILITIES].SetRow("Dòng sạc ắc quy lớn nhất từ điện lưới", battery_settings.max_ac_charging_current / 10f + " A");
-                        values[TYPE_UTILITIES].SetSize();
-                        values[TYPE_FUNCTION_STATUS].SetRow("Dòng xả ắc quy lớn nhất ở chế độ Hybrid", battery_settings.battery_discharge_max_current_in_hybrid_mode + " A");
-                        values[TYPE_FUNCTION_STATUS].SetSize();
+                        values[10].SetRow("Dòng điện sạc acquy lớn nhất", battery_settings.battery_maximum_charge_current / 10f + " A");
+                        values[11].SetRow("Dòng sạc ắc quy lớn nhất từ điện lưới", battery_settings.max_ac_charging_current / 10f + " A");
+                        values[11].SetSize();
+                        values[12].SetRow("Dòng xả ắc quy lớn nhất ở chế độ Hybrid", battery_settings.battery_discharge_max_current_in_hybrid_mode + " A");
+                        values[12].SetSize();
                         values[13].SetRow("Loại ắc quy", battery_settings.battery_type == 0 ? "Ắc quy chì" : "Li-Fe");
 
                         break;
@@ -1017,12 +1012,12 @@ public class BlockHandler : MonoBehaviour
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Kiểu mẫu mã", system_information.model_type);
                         values[4].SetRow("Đầu vào danh định",
-                            (float)(system_information.ac_input_rating_voltage / 10f) + " V / "
-                            + (float)(system_information.ac_input_rating_current / 10f) + " A");
+                            system_information.ac_input_rating_voltage / 10f + " V / "
+                            + system_information.ac_input_rating_current / 10f + " A");
                         values[5].SetRow("Đầu ra danh định", 
-                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10f) + " A / "
-                            + (float)(system_information.ac_output_rating_freq / 10f) + " Hz");
+                            system_information.ac_output_rating_voltage / 10f + " V / "
+                            + system_information.ac_output_rating_current / 10f + " A / "
+                            + system_information.ac_output_rating_freq / 10f + " Hz");
                         values[6].SetRow("Tải tiêu thụ", system_information.output_apparent_power + " VA / " + system_information.output_active_power / 1000f + " kW");
                         values[7].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
 
@@ -1051,7 +1046,7 @@ public class BlockHandler : MonoBehaviour
                                 break;
                         }
                         values[9].SetRow("Topology", system_information.topology == 0 ? "Không biến áp" : "Biến áp");
-                        values[TYPE_EXTRA_PARAMS].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
+                        values[10].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         break;
                     }
                 case TYPE_WARNING_STATUS:
@@ -1152,11 +1147,11 @@ public class BlockHandler : MonoBehaviour
                         values[7].SetRow("Điện áp / Dòng điện PV", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_current + " A");
                         values[8].SetRow("Điện áp acquy", current_status.battery_voltage / 10f + " V");
                         values[9].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
-                        values[TYPE_EXTRA_PARAMS].SetRow("Dòng xả acquy", current_status.battery_discharge_current + " A");
-                        values[TYPE_UTILITIES].SetRow("Dòng sạc acquy", current_status.battery_charging_current + " A");
+                        values[10].SetRow("Dòng xả acquy", current_status.battery_discharge_current + " A");
+                        values[11].SetRow("Dòng sạc acquy", current_status.battery_charging_current + " A");
                         // The PV current times the voltage, which comes in tenths of a volt, in W.
-                        values[TYPE_FUNCTION_STATUS].SetRow("Dòng sạc PV", current_status.pv1_input_current * current_status.pv1_input_voltage / 10f + " W");
-                        values[13].SetRow("PV cực đại", (float)status.day_peak.day_peak / 1000f + " kW / " + status.day_peak.datetime);
+                        values[12].SetRow("Dòng sạc PV", current_status.pv1_input_current * current_status.pv1_input_voltage / 10f + " W");
+                        values[13].SetRow("PV cực đại", status.day_peak.day_peak / 1000f + " kW / " + status.day_peak.datetime);
                         values[14].SetRow("Phiên bản eeprom", current_status.eeprom_version + "");
                         
                         for (int i = 15; i < values.Length; i++)
@@ -1308,8 +1303,8 @@ public class BlockHandler : MonoBehaviour
                         values[1].SetRow("Serial Number", system_information.serial);
                         values[2].SetRow("Phiên bản CPU chính", system_information.main_cpu_version);
                         values[3].SetRow("Đầu ra danh định",
-                            (float)(system_information.ac_output_rating_voltage / 10f) + " V / "
-                            + (float)(system_information.ac_output_rating_current / 10f) + " A");
+                            system_information.ac_output_rating_voltage / 10f + " V / "
+                            + system_information.ac_output_rating_current / 10f + " A");
                         values[4].SetRow("Điện áp acquy danh định", system_information.battery_rating_voltage / 10f + " V");
                         values[5].SetRow("Phiên bản phần mềm giám sát", SocketManager.firmwareVersion + "");
                         for (int i = 6; i < values.Length; i++)
@@ -1435,7 +1430,7 @@ public class BlockHandler : MonoBehaviour
                         values[3].SetRow("Điện áp ra/ Tần số đầu ra", current_status.ac_output_voltage / 10f + " V / " + current_status.ac_output_freq / 10f + " Hz");
                         // Values above 100000 become negative, for example 100250 becomes -250.
                         // The result is only logged and is not displayed.
-                        int grid_power = (current_status.grid_power);
+                        int grid_power = current_status.grid_power;
                         UnityEngine.Debug.Log(grid_power);
                         if(grid_power > 100000)
                         {
@@ -1443,49 +1438,48 @@ public class BlockHandler : MonoBehaviour
                         }
                         values[4].SetRow("Công suất tải", current_status.ac_output_power / 1000f + " kW");
                         values[5].SetRow("Phần trăm tải", current_status.output_load_percent + " %");
-                        values[6].SetRow("Điện áp / Công suất PV1", current_status.pv1_input_voltage / 10f + " V / " + (float)current_status.pv1_input_power / 1000f + " kW");
-                        values[7].SetRow("Điện áp / Công suất PV2", current_status.pv2_input_voltage / 10f + " V / " + (float)current_status.pv2_input_power / 1000f + " kW");
+                        values[6].SetRow("Điện áp / Công suất PV1", current_status.pv1_input_voltage / 10f + " V / " + current_status.pv1_input_power / 1000f + " kW");
+                        values[7].SetRow("Điện áp / Công suất PV2", current_status.pv2_input_voltage / 10f + " V / " + current_status.pv2_input_power / 1000f + " kW");
                         values[8].SetRow("Điện áp acquy", current_status.battery_voltage / 10f + " V");
                         values[9].SetRow("Dung lượng acquy", current_status.battery_capacity + " %");
                         // Temperatures above 45 are capped and shown as "45" with no unit suffix.
-                        values[TYPE_EXTRA_PARAMS].SetRow("Nhiệt độ tối đa", current_status.max_detecting_point_temperature > 45 ? "45" : (current_status.max_detecting_point_temperature + " °C"));
+                        values[10].SetRow("Nhiệt độ tối đa", current_status.max_detecting_point_temperature > 45 ? "45" : (current_status.max_detecting_point_temperature + " °C"));
 
                         // device_status is read as a fixed-position character string. It needs at
                         // least 8 characters for index 7 and Substring(5, 2), or these reads
                         // throw.
                         string deviceStatus = current_status.device_status;
-                        int lent = deviceStatus.Length;
                         // The last two characters give the current direction: "00" means not
                         // fixed, "01" means in, and anything else means out. The row is hidden
                         // right after it is set.
-                        string lastTwoN = deviceStatus.Substring((lent - 2));
+                        string lastTwoN = deviceStatus.Substring(deviceStatus.Length - 2);
 
                         if (lastTwoN.Equals("00"))
                         {
-                            values[TYPE_UTILITIES].SetRow("Chiều dòng điện", "Không cố định");
+                            values[11].SetRow("Chiều dòng điện", "Không cố định");
                         }
                         else if (lastTwoN.Equals("01"))
                         {
-                            values[TYPE_UTILITIES].SetRow("Chiều dòng điện", "Dòng điện vào");
+                            values[11].SetRow("Chiều dòng điện", "Dòng điện vào");
                         }
                         else
                         {
-                            values[TYPE_UTILITIES].SetRow("Chiều dòng điện", "Dòng điện ra");
+                            values[11].SetRow("Chiều dòng điện", "Dòng điện ra");
                         }
 
-                        values[TYPE_UTILITIES].gameObject.SetActive(false);
+                        values[11].gameObject.SetActive(false);
 
                         if (deviceStatus[7].Equals('0'))
                         {
-                            values[TYPE_FUNCTION_STATUS].SetRow("Chiều chuyển đổi inverter", "DC-AC");
+                            values[12].SetRow("Chiều chuyển đổi inverter", "DC-AC");
                         }
                         else if (deviceStatus[7].Equals('1'))
                         {
-                            values[TYPE_FUNCTION_STATUS].SetRow("Chiều chuyển đổi inverter", "AC-DC");
+                            values[12].SetRow("Chiều chuyển đổi inverter", "AC-DC");
                         }
                         else if (deviceStatus[7].Equals('2'))
                         {
-                            values[TYPE_FUNCTION_STATUS].SetRow("Chiều chuyển đổi inverter", "Do nothing");
+                            values[12].SetRow("Chiều chuyển đổi inverter", "Do nothing");
                         }
 
                         string charger_battery = deviceStatus.Substring(5, 2);
@@ -1576,10 +1570,10 @@ public class BlockHandler : MonoBehaviour
                         values[8].SetSize();
                         values[9].SetRow("Ngưỡng acquy ngừng xả khi có lưới", extra_params.battery_stop_discharge_percentage_when_grid_on + " %"); 
                         values[9].SetSize();
-                        values[TYPE_EXTRA_PARAMS].SetRow("Ngưỡng xả lại acquy khi mất lưới", extra_params.battery_re_discharge_percentage_when_grid_off + " %");
-                        values[TYPE_EXTRA_PARAMS].SetSize();
-                        values[TYPE_UTILITIES].SetRow("Ngưỡng xả lại acquy khi có lưới", extra_params.battery_re_discharge_percentage_when_grid_on + " %");
-                        values[TYPE_UTILITIES].SetSize();
+                        values[10].SetRow("Ngưỡng xả lại acquy khi mất lưới", extra_params.battery_re_discharge_percentage_when_grid_off + " %");
+                        values[10].SetSize();
+                        values[11].SetRow("Ngưỡng xả lại acquy khi có lưới", extra_params.battery_re_discharge_percentage_when_grid_on + " %");
+                        values[11].SetSize();
 
                         break;
                     }
@@ -1751,7 +1745,7 @@ public class BlockHandler : MonoBehaviour
 
                     if (((Struct._ISV2_current_status)current_status).pv1_input_power > 0)
                     {
-                        s2 = (float)((Struct._ISV2_current_status)current_status).pv1_input_power / 1000f + op_power;
+                        s2 = ((Struct._ISV2_current_status)current_status).pv1_input_power / 1000f + op_power;
                         if (s2 < 0)
                         {
                             s2 = 0;
@@ -1778,7 +1772,7 @@ public class BlockHandler : MonoBehaviour
                     }
                     if (((Struct._ISV2_current_status)current_status).pv2_input_power > 0)
                     {
-                        s4 = (float)((Struct._ISV2_current_status)current_status).pv2_input_power / 1000f + op_power;
+                        s4 = ((Struct._ISV2_current_status)current_status).pv2_input_power / 1000f + op_power;
                         if (s4 < 0)
                         {
                             s4 = 0;
