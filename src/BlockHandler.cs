@@ -1660,167 +1660,168 @@ public class BlockHandler : MonoBehaviour
         // nothing to the power readings.
         op_power = (float)Math.Round(op_power, 1);
 
-        float v1, f1, v2, f2, v3, f3;
-        float s = 0, s2 = 0, s3 = 0, s4 = 0, a1 = 0, a2 = 0;
+        float grid_voltage, grid_freq, output_voltage, output_freq, apparent_power, active_power;
+        float pv1_voltage = 0, pv1_power = 0, pv2_voltage = 0, pv2_power = 0, pv1_current = 0, pv2_current = 0;
         switch (SocketManager.dataType)
         {
             case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                 {
-                    v1 = ((Struct._ISV1_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
-                    f1 = ((Struct._ISV1_current_status)current_status).grid_freq / 10f + op_volt;
-                    v2 = ((Struct._ISV1_current_status)current_status).ac_output_voltage / 10f + ac1_input_volt;
-                    f2 = ((Struct._ISV1_current_status)current_status).ac_output_freq / 10f + op_volt;
+                    grid_voltage = ((Struct._ISV1_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
+                    grid_freq = ((Struct._ISV1_current_status)current_status).grid_freq / 10f + op_volt;
+                    output_voltage = ((Struct._ISV1_current_status)current_status).ac_output_voltage / 10f + ac1_input_volt;
+                    output_freq = ((Struct._ISV1_current_status)current_status).ac_output_freq / 10f + op_volt;
                     // Apparent power is shown in VA without scaling, while active power is divided
                     // by 1000 to give kW, for example 9304 becomes 9.304 kW.
-                    v3 = ((Struct._ISV1_current_status)current_status).ac_output_apparent_power + op_power;
-                    f3 = ((Struct._ISV1_current_status)current_status).ac_output_active_power / 1000f + op_power;
-                    s = ((Struct._ISV1_current_status)current_status).pv1_input_voltage / 10f + ac1_input_volt;
-                    s2 = ((Struct._ISV1_current_status)current_status).pv1_input_power / 1000f + op_power;
+                    apparent_power = ((Struct._ISV1_current_status)current_status).ac_output_apparent_power + op_power;
+                    active_power = ((Struct._ISV1_current_status)current_status).ac_output_active_power / 1000f + op_power;
+                    pv1_voltage = ((Struct._ISV1_current_status)current_status).pv1_input_voltage / 10f + ac1_input_volt;
+                    pv1_power = ((Struct._ISV1_current_status)current_status).pv1_input_power / 1000f + op_power;
 
                     // Random jitter can push a value near zero below zero, so each reading is
                     // clamped at 0 before it is displayed.
-                    if (v1 < 0)
+                    if (grid_voltage < 0)
                     {
-                        v1 = 0;
+                        grid_voltage = 0;
                     }
-                    if (f1 < 0)
+                    if (grid_freq < 0)
                     {
-                        f1 = 0;
+                        grid_freq = 0;
                     }
-                    if (v2 < 0)
+                    if (output_voltage < 0)
                     {
-                        v2 = 0;
+                        output_voltage = 0;
                     }
-                    if (f2 < 0)
+                    if (output_freq < 0)
                     {
-                        f2 = 0;
+                        output_freq = 0;
                     }
-                    if (f2 < 0)
+                    if (output_freq < 0)
                     {
-                        f2 = 0;
+                        output_freq = 0;
                     }
-                    if (v3 < 0)
+                    if (apparent_power < 0)
                     {
-                        v3 = 0;
+                        apparent_power = 0;
                     }
-                    if (f3 < 0)
+                    if (active_power < 0)
                     {
-                        f3 = 0;
+                        active_power = 0;
                     }
-                    if (s < 0)
+                    if (pv1_voltage < 0)
                     {
-                        s = 0;
+                        pv1_voltage = 0;
                     }
-                    if (s2 < 0)
+                    if (pv1_power < 0)
                     {
-                        s2 = 0;
+                        pv1_power = 0;
                     }
-                    values[3].SetRow("Điện áp/ Tần số lưới", v1 + " V / " + f1 + " Hz");
-                    values[4].SetRow("Điện áp ra/ Tần số đầu ra", v2 + " V / " + f2 + " Hz");
-                    values[5].SetRow("Tải tiêu thụ", v3 + " VA / " + f3 + " kW");
-                    values[7].SetRow("Điện áp/ Công suất PV", s + " V / " + s2 + " kW");
+                    values[3].SetRow("Điện áp/ Tần số lưới", grid_voltage + " V / " + grid_freq + " Hz");
+                    values[4].SetRow("Điện áp ra/ Tần số đầu ra", output_voltage + " V / " + output_freq + " Hz");
+                    values[5].SetRow("Tải tiêu thụ", apparent_power + " VA / " + active_power + " kW");
+                    values[7].SetRow("Điện áp/ Công suất PV", pv1_voltage + " V / " + pv1_power + " kW");
                     break;
                 }
             case SocketManager.SOLAR_TYPE_12000TL_ISV2:
             case SocketManager.SOLAR_TYPE_12000TL_ISV3:
                 {
-                    v1 = ((Struct._ISV2_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
+                    grid_voltage = ((Struct._ISV2_current_status)current_status).grid_voltage / 10f + ac1_input_volt;
                     // Types 2 and 3 report frequency in hundredths of a hertz, so 5000 becomes
                     // 50.0 Hz, while type 1 uses tenths.
-                    f1 = ((Struct._ISV2_current_status)current_status).grid_freq / 100f + ac1_input_freq;
-                    v2 = ((Struct._ISV2_current_status)current_status).ac_output_voltage / 10f + ac1_input_volt;
-                    f2 = ((Struct._ISV2_current_status)current_status).ac_output_freq / 100f + ac1_input_freq;
+                    grid_freq = ((Struct._ISV2_current_status)current_status).grid_freq / 100f + ac1_input_freq;
+                    output_voltage = ((Struct._ISV2_current_status)current_status).ac_output_voltage / 10f + ac1_input_volt;
+                    output_freq = ((Struct._ISV2_current_status)current_status).ac_output_freq / 100f + ac1_input_freq;
                     // For types 2 and 3 the apparent and active power jitter reuses the ac2
                     // offsets, each within ±0.3 kVA or kW.
-                    v3 = ((Struct._ISV2_current_status)current_status).ac_output_apparent_power / 1000f + ac2_input_volt;
-                    f3 = ((Struct._ISV2_current_status)current_status).ac_output_active_power / 1000f + ac2_input_freq;
+                    apparent_power = ((Struct._ISV2_current_status)current_status).ac_output_apparent_power / 1000f + ac2_input_volt;
+                    active_power = ((Struct._ISV2_current_status)current_status).ac_output_active_power / 1000f + ac2_input_freq;
                     if (((Struct._ISV2_current_status)current_status).pv1_input_voltage > 0)
                     {
-                        s = ((Struct._ISV2_current_status)current_status).pv1_input_voltage / 10f + op_volt;
-                        if (s < 0)
+                        pv1_voltage = ((Struct._ISV2_current_status)current_status).pv1_input_voltage / 10f + op_volt;
+                        if (pv1_voltage < 0)
                         {
-                            s = 0;
+                            pv1_voltage = 0;
                         }
                     }
 
                     if (((Struct._ISV2_current_status)current_status).pv1_input_power > 0)
                     {
-                        s2 = ((Struct._ISV2_current_status)current_status).pv1_input_power / 1000f + op_power;
-                        if (s2 < 0)
+                        pv1_power = ((Struct._ISV2_current_status)current_status).pv1_input_power / 1000f + op_power;
+                        if (pv1_power < 0)
                         {
-                            s2 = 0;
+                            pv1_power = 0;
                         }
                     }
 
                     if (((Struct._ISV2_current_status)current_status).pv1_input_current > 0)
                     {
-                        // If the PV1 voltage is zero or below, s stays 0 and this divides by zero,
-                        // giving Infinity or NaN. a1 and a2 are computed but never displayed.
-                        a1 = s2 * 1000f / s;
-                        if (a1 < 0)
+                        // If the PV1 voltage is zero or below, pv1_voltage stays 0 and this divides
+                        // by zero, giving Infinity or NaN. pv1_current and pv2_current are computed
+                        // but never displayed.
+                        pv1_current = pv1_power * 1000f / pv1_voltage;
+                        if (pv1_current < 0)
                         {
-                            a1 = 0;
+                            pv1_current = 0;
                         }
                     }
                     if (((Struct._ISV2_current_status)current_status).pv2_input_voltage > 0)
                     {
-                        s3 = ((Struct._ISV2_current_status)current_status).pv2_input_voltage / 10f + op_volt;
-                        if (s3 < 0)
+                        pv2_voltage = ((Struct._ISV2_current_status)current_status).pv2_input_voltage / 10f + op_volt;
+                        if (pv2_voltage < 0)
                         {
-                            s3 = 0;
+                            pv2_voltage = 0;
                         }
                     }
                     if (((Struct._ISV2_current_status)current_status).pv2_input_power > 0)
                     {
-                        s4 = ((Struct._ISV2_current_status)current_status).pv2_input_power / 1000f + op_power;
-                        if (s4 < 0)
+                        pv2_power = ((Struct._ISV2_current_status)current_status).pv2_input_power / 1000f + op_power;
+                        if (pv2_power < 0)
                         {
-                            s4 = 0;
+                            pv2_power = 0;
                         }
                     }
 
                     if (((Struct._ISV2_current_status)current_status).pv2_input_current > 0)
                     {
-                        a2 = s4 * 1000f / s3;
-                        if (a2 < 0)
+                        pv2_current = pv2_power * 1000f / pv2_voltage;
+                        if (pv2_current < 0)
                         {
-                            a2 = 0;
+                            pv2_current = 0;
                         }
                     }
 
-                    if (v1 < 0)
+                    if (grid_voltage < 0)
                     {
-                        v1 = 0;
+                        grid_voltage = 0;
                     }
-                    if (f1 < 0)
+                    if (grid_freq < 0)
                     {
-                        f1 = 0;
+                        grid_freq = 0;
                     }
-                    if (v2 < 0)
+                    if (output_voltage < 0)
                     {
-                        v2 = 0;
+                        output_voltage = 0;
                     }
-                    if (f2 < 0)
+                    if (output_freq < 0)
                     {
-                        f2 = 0;
+                        output_freq = 0;
                     }
-                    if (f2 < 0)
+                    if (output_freq < 0)
                     {
-                        f2 = 0;
+                        output_freq = 0;
                     }
-                    if (v3 < 0)
+                    if (apparent_power < 0)
                     {
-                        v3 = 0;
+                        apparent_power = 0;
                     }
-                    if (f3 < 0)
+                    if (active_power < 0)
                     {
-                        f3 = 0;
+                        active_power = 0;
                     }
-                    values[3].SetRow("Điện áp/ Tần số lưới", v1 + " V / " + f1.ToString("F1") + " Hz");
-                    values[4].SetRow("Điện áp ra/ Tần số đầu ra", v2 + " V / " + f2.ToString("F1") + " Hz");
-                    values[5].SetRow("Tải tiêu thụ", v3.ToString("F3") + " kVA / " + f3.ToString("F3") + " kW");
-                    values[7].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", s + " V / " + s2 + " kW");
-                    values[8].SetRow("Điện áp / Công suất PV2", s3 + " V / " + s4 + " kW");
+                    values[3].SetRow("Điện áp/ Tần số lưới", grid_voltage + " V / " + grid_freq.ToString("F1") + " Hz");
+                    values[4].SetRow("Điện áp ra/ Tần số đầu ra", output_voltage + " V / " + output_freq.ToString("F1") + " Hz");
+                    values[5].SetRow("Tải tiêu thụ", apparent_power.ToString("F3") + " kVA / " + active_power.ToString("F3") + " kW");
+                    values[7].SetRow(SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV2 ? "Điện áp / Công suất PV1" : "Điện áp / Công suất PV", pv1_voltage + " V / " + pv1_power + " kW");
+                    values[8].SetRow("Điện áp / Công suất PV2", pv2_voltage + " V / " + pv2_power + " kW");
                     if (SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV3)
                     {
                         values[8].gameObject.SetActive(false);
