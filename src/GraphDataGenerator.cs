@@ -56,8 +56,7 @@ public class GraphDataGenerator : MonoBehaviour
                         Graph.DataSource.RenameCategory("Công suất PV", "Công suất PV1");
                         break;
                     case SocketManager.SOLAR_TYPE_12000TL_ISV3:
-                        if (SocketManager.dataType == SocketManager.SOLAR_TYPE_12000TL_ISV3)
-                            Graph.DataSource.RemoveCategory("Công suất PV2");
+                        Graph.DataSource.RemoveCategory("Công suất PV2");
                         break;
                     case SocketManager.SOLAR_TYPE_3500WS1K_ISV4:
                         Graph.DataSource.RemoveCategory("Công suất PV2");
@@ -458,9 +457,9 @@ public class GraphDataGenerator : MonoBehaviour
                                 case SocketManager.SOLAR_TYPE_5000WS_ISV1:
                                     if (SocketManager.isApple)
                                     {
-                                        var voltage = UnityEngine.Random.Range(0, (float) maxValue);
+                                        var power = UnityEngine.Random.Range(0, (float) maxValue);
                                         Graph.DataSource.AddPointToCategory("Công suất PV", listDateTime.ElementAt(i),
-                                            voltage);
+                                            power);
                                     }
 
                                     break;
@@ -478,10 +477,10 @@ public class GraphDataGenerator : MonoBehaviour
                             {
                                 // Demo load values fall within ±500 of half the scale. With the
                                 // demo scale of 10000 that is 4500..5500.
-                                var voltage = UnityEngine.Random.Range((float) maxValue / 2 - 500,
+                                var load = UnityEngine.Random.Range((float) maxValue / 2 - 500,
                                     (float) maxValue / 2 + 500);
                                 Graph.DataSource.AddPointToCategory("Tải tức thời", listDateTime.ElementAt(i),
-                                    voltage);
+                                    load);
                             }
                         }
                     }
@@ -503,12 +502,9 @@ public class GraphDataGenerator : MonoBehaviour
 
         listDateTime = new List<DateTime>();
         var now = timeChoosen;
-        // This value is replaced two lines below, so the bars always start at the 1st of the
-        // month, or at January 1 for ALL.
-        var startTime = new DateTime(now.Year, now.Month, now.Day, 0, 30, 0);
 
         TotalPoints = DateTime.DaysInMonth(now.Year, now.Month);
-        startTime = new DateTime(now.Year, now.Month, 1, 0, 0, 0);
+        var startTime = new DateTime(now.Year, now.Month, 1, 0, 0, 0);
 
         if (type == GeneratePowerGenerateData.POWER_GENERATED_DATA_TYPE_ALL)
         {

@@ -104,7 +104,7 @@ public class GraphHander : MonoBehaviour
 	public void ChooseDate (int mode) {
 		// 0 is day, 1 is month
 		calendar.ShowDatePicker (delegate (DateTime d, int type) {
-			// 0 is solar, 1 is battery, 2 is load
+			// type is what was picked: 0 day, 1 month, 2 year
 			if (mode == 0 && type > 0) {
 				return;
 			}

@@ -11,9 +11,9 @@ public class SettingRow : MonoBehaviour {
 
     void ScrollCellIndex(int idx) {
         button.GetComponentInChildren<Text> ().text = SettingCommand.settingCommands.ElementAt (idx).commandName.Replace ("_", " ");
-		// Index 38 gives progress 1, which wraps to the same red as index 0. Higher indices clamp
-		// there too.
-		button.image.color = Rainbow (idx / (float)38);
+		// An index equal to the number of commands gives progress 1, which wraps to the same red as
+		// index 0. Higher indices clamp there too.
+		button.image.color = Rainbow (idx / (float)SettingCommand.settingCommands.Count);
     }
 
 	public static Color Rainbow (float progress) {
