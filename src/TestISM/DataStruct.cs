@@ -207,8 +207,7 @@ namespace TestISM
         /// </summary>
         public int MsgReqHeaderSize()
         {
-            int size = Marshal.SizeOf(new _message_request_header());
-            return size;
+            return Marshal.SizeOf(new _message_request_header());
         }
         /// <summary>
         /// Serialises the header into a new array of exactly SizeOf bytes. The unmanaged buffer is
@@ -249,8 +248,7 @@ namespace TestISM
         /// </summary>
         public int MsgReturnHeaderSize()
         {
-            int size = Marshal.SizeOf(new _message_return_header());
-            return size;
+            return Marshal.SizeOf(new _message_return_header());
         }
         public byte[] MsgReturnHeaderGetBytes(_message_return_header data)
         {
@@ -292,8 +290,7 @@ namespace TestISM
         /// </summary>
         public int ISV1AvgCSSize()
         {
-            int size = Marshal.SizeOf(new _ISV1_avg_current_status());
-            return size;
+            return Marshal.SizeOf(new _ISV1_avg_current_status());
         }
         public byte[] ISV1AvgCSGetBytes(_ISV1_avg_current_status data)
         {
@@ -495,13 +492,11 @@ namespace TestISM
         /// </summary>
         public int ISV1Size()
         {
-            int size = Marshal.SizeOf(new _ISV1_data());
-            return size;
+            return Marshal.SizeOf(new _ISV1_data());
         }
         public int ISV2Size()
         {
-            int size = Marshal.SizeOf(new _ISV2_data());
-            return size;
+            return Marshal.SizeOf(new _ISV2_data());
         }
         /// <summary>
         /// Marshal.SizeOf works on a struct declared further down. Declaration order in the class
@@ -509,8 +504,7 @@ namespace TestISM
         /// </summary>
         public int ISV4Size()
         {
-            int size = Marshal.SizeOf(new _ISV4_data());
-            return size;
+            return Marshal.SizeOf(new _ISV4_data());
         }
 
         /// <summary>
@@ -597,8 +591,7 @@ namespace TestISM
         };
         public int ISV2AvgCSSize()
         {
-            int size = Marshal.SizeOf(new _ISV2_avg_current_status());
-            return size;
+            return Marshal.SizeOf(new _ISV2_avg_current_status());
         }
         public byte[] ISV2AvgCSGetBytes(_ISV2_avg_current_status data)
         {
@@ -997,8 +990,7 @@ namespace TestISM
         };
         public int ISVHeaderSize()
         {
-            int size = Marshal.SizeOf(new _ISV_header());
-            return size;
+            return Marshal.SizeOf(new _ISV_header());
         }
         /// <summary>
         /// Returns exactly 31 bytes.
