@@ -368,7 +368,6 @@ public class SocketManager : MonoBehaviour {
 
 					long remainSize = (long) structSize * msgNum;
 					int chunkSize = structSize > 0 ? Math.Max(8000 / structSize, 1) * structSize : 0;
-					int receiveByte = 0;
 
 					while(remainSize > 0) {
 						int curChunkSize = 0;
@@ -381,18 +380,9 @@ public class SocketManager : MonoBehaviour {
 
 						byte[] curChunkBuffer = new byte[curChunkSize];
 						remainSize -= curChunkSize;
-						int curChunkOffset = 0;
+						int curChunkOffset = Utils.ReadAll(client.GetStream(), curChunkBuffer);
 
-						while(curChunkSize > 0) {
-							receiveByte = client.GetStream().Read(curChunkBuffer, curChunkOffset, curChunkSize);
-							if(receiveByte <= 0) {
-								break;
-							}
-							curChunkOffset += receiveByte;
-							curChunkSize -= receiveByte;
-						}
-
-						if(curChunkSize > 0) {
+						if(curChunkOffset < curChunkSize) {
 							listReceiveBytes.AddRange(curChunkBuffer.Take(curChunkOffset));
 							break;
 						}

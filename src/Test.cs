@@ -78,23 +78,13 @@ public class Test : MonoBehaviour
                         if (bytes_recv == return_size) {
                             return_header = dataStruct.MsgReturnHeaderFromBytes(return_bytes);
                             if (return_header.msg_status == 17) {
-                                int bytesRead = 0;
-
                                 byte[] bytesTmp = new byte[isv1_avg_cs_size];
 
                                 // msg_num records follow the header, each isv1_avg_cs_size bytes
-                                // long. The inner loop reads until a record is complete. A Read
-                                // returning 0 stops record reading for this round.
+                                // long. A record cut short, where the stream ended, stops record
+                                // reading for this round.
                                 for (int j = 0; j < return_header.msg_num; j++) {
-                                    int k = 0;
-                                    while (k < isv1_avg_cs_size) {
-                                        bytesRead = networkStream.Read(bytesTmp, k, isv1_avg_cs_size - k);
-                                        if (bytesRead <= 0) {
-                                            break;
-                                        }
-                                        k += bytesRead;
-                                    }
-                                    if (k < isv1_avg_cs_size) {
+                                    if (Utils.ReadAll(networkStream, bytesTmp) < isv1_avg_cs_size) {
                                         break;
                                     }
 
